@@ -1,0 +1,752 @@
+namespace UI01
+{
+	using System;
+	using System.Drawing;
+	using System.Windows.Forms;
+
+	public partial class FormMain : Form
+	{
+		void radioButtonCurr1_CheckedChanged(object sender, EventArgs e)
+		{
+			if (radioButtonCurr1.Checked) {
+				comboBoxAnalogRange1.Items.Clear();
+				foreach (string item in current_ranges) {
+					comboBoxAnalogRange1.Items.Add(item);
+				}
+				// The range list is rebuilt on each switch to current, and the selection is
+				// restored from the stored output config. The last argument picks output 1 or
+				// output 2.
+				comboBoxAnalogRange1.SelectedIndex = output_analogOutRange_to_idx(OutputCfg[0].lowerOutRange, OutputCfg[0].upperOutRange, 1);
+			}
+		}
+
+		void radioButtonCurr2_CheckedChanged(object sender, EventArgs e)
+		{
+			if (radioButtonCurr2.Checked) {
+				comboBoxAnalogRange2.Items.Clear();
+				foreach (string item in current_ranges) {
+					comboBoxAnalogRange2.Items.Add(item);
+				}
+				comboBoxAnalogRange2.SelectedIndex = output_analogOutRange_to_idx(OutputCfg[1].lowerOutRange, OutputCfg[1].upperOutRange, 2);
+			}
+		}
+
+		/// <summary>
+		/// Alarm mode and analog scaling are exclusive. Enabling the alarm locks the analog limits
+		/// and unlocks the switch and level limits, and disabling it does the reverse.
+		/// </summary>
+		void checkBoxAlarmEnable1_CheckedChanged(object sender, EventArgs e)
+		{
+			if (checkBoxAlarmEnable1.Checked) {
+				numericUpDownAnalogUpper1.Enabled = false;
+				numericUpDownAnalogLower1.Enabled = false;
+				numericUpDownSwitchUpper1.Enabled = true;
+				numericUpDownSwitchLower1.Enabled = true;
+				numericUpDownLevelUpper1.Enabled = true;
+				numericUpDownLevelLower1.Enabled = true;
+			} else {
+				numericUpDownAnalogUpper1.Enabled = true;
+				numericUpDownAnalogLower1.Enabled = true;
+				numericUpDownSwitchUpper1.Enabled = false;
+				numericUpDownSwitchLower1.Enabled = false;
+				numericUpDownLevelUpper1.Enabled = false;
+				numericUpDownLevelLower1.Enabled = false;
+			}
+		}
+
+		void checkBoxAlarmEnable2_CheckedChanged(object sender, EventArgs e)
+		{
+			if (checkBoxAlarmEnable2.Checked) {
+				numericUpDownAnalogUpper2.Enabled = false;
+				numericUpDownAnalogLower2.Enabled = false;
+				numericUpDownSwitchUpper2.Enabled = true;
+				numericUpDownSwitchLower2.Enabled = true;
+				numericUpDownLevelUpper2.Enabled = true;
+				numericUpDownLevelLower2.Enabled = true;
+			} else {
+				numericUpDownAnalogUpper2.Enabled = true;
+				numericUpDownAnalogLower2.Enabled = true;
+				numericUpDownSwitchUpper2.Enabled = false;
+				numericUpDownSwitchLower2.Enabled = false;
+				numericUpDownLevelUpper2.Enabled = false;
+				numericUpDownLevelLower2.Enabled = false;
+			}
+		}
+
+		void comboBoxQuantity1_SelectedIndexChanged(object sender, EventArgs e)
+		{
+			// Modbus quantity index 0 gets a different default response rate from the others. The
+			// analog limits are then preset from the quantity table, unless nothing is selected
+			// (-1).
+			if (Ctrl_Profile.ctrl.quantity_sel_to_mb_idx(comboBoxQuantity1.SelectedIndex) == 0) {
+				numericUpDownResponseRate1.Value = AC2_STAT_AVG_COUNT;
+			} else {
+				numericUpDownResponseRate1.Value = 95;
+			}
+
+			int idx = comboBoxQuantity1.SelectedIndex;
+			if (idx != -1)
+			{
+				numericUpDownAnalogUpper1.Value = (decimal)output_range_auto_conversion(idx);
+				numericUpDownAnalogLower1.Value = (decimal)Ctrl_Profile.ctrl.quantity_lower[idx];
+			}
+		}
+
+		void comboBoxQuantity2_SelectedIndexChanged(object sender, EventArgs e)
+		{
+			if (Ctrl_Profile.ctrl.quantity_sel_to_mb_idx(comboBoxQuantity2.SelectedIndex) == 0) {
+				numericUpDownResponseRate2.Value = AC2_STAT_AVG_COUNT;
+			} else {
+				numericUpDownResponseRate2.Value = 95;
+			}
+			int idx = comboBoxQuantity2.SelectedIndex;
+			if (idx != -1)
+			{
+				numericUpDownAnalogUpper2.Value = (decimal)output_range_auto_conversion(idx);
+				numericUpDownAnalogLower2.Value = (decimal)Ctrl_Profile.ctrl.quantity_lower[idx];
+			}
+		}
+
+		/// <summary>
+		/// Upper limit for an output range. For quantities whose Modbus index is above 8, a
+		/// negative stored short is reinterpreted as unsigned. For example, -1 becomes 65535.
+		/// </summary>
+		int output_range_auto_conversion(int idx)
+		{
+			//sign symbol adjustment
+			if (Ctrl_Profile.ctrl.quantity_sel_to_mb_idx(idx) > 8) {
+				short data = Ctrl_Profile.ctrl.quantity_upper[idx];
+				if (data < 0) {
+					return (ushort)data;
+				}
+			}
+			return Ctrl_Profile.ctrl.quantity_upper[idx];
+		}
+
+		// ---------------------- Setting -------------------------
+		void buttonSettingRead_Click(object sender, EventArgs e)
+		{
+			ushort deviceModbusID = 1;
+			ushort baudrate = 0;
+			ushort frametype = 0;
+			float air_pressure = 1013.25f;
+			short dpint = 1440;
+			short dpint_l = 720;
+
+			ushort[] disp = new ushort[4];
+			if (Ctrl_Profile.ctrl.ths_read_setting(ref deviceModbusID, ref baudrate, ref frametype, ref air_pressure, ref dpint, ref dpint_l) &&
+			    Modbus_Poll.modbus.ReadUInt16(Ctrl_Profile.ctrl.unitTargetStationID, 214, 4, ref disp) &&
+			    Modbus_Poll.modbus.ReadUInt16(Ctrl_Profile.ctrl.unitTargetStationID, 654, 2, ref MenuDataWord)) {
+				// These defaults apply only after a successful read. dpint and dpint_l are short,
+				// so float.IsNaN is never true for them.
+				if (float.IsNaN(air_pressure)){
+					air_pressure = 1013.25f;
+				}
+				if (float.IsNaN(dpint)){
+					dpint = 10;
+				}
+				if (float.IsNaN(dpint_l)){
+					dpint_l = 10;
+				}
+				numericUpDownAirPressure.Value = Convert.ToDecimal(air_pressure);
+
+				numericUpDownDeviceID.Value = deviceModbusID;
+				comboBoxDeviceBaudRate.SelectedIndex = baudrate;
+				comboBoxDeviceFrameType.SelectedIndex = frametype;
+				numericUpDownDeviceDPInt.Value = dpint;
+				numericUpDownDeviceDPInt_Low.Value = dpint_l;
+
+				comboBoxSetDisp_S1.SelectedIndex = Ctrl_Profile.ctrl.quantity_mb_idx_to_sel_LCD(disp[0]);
+				comboBoxSetDisp_S2.SelectedIndex = Ctrl_Profile.ctrl.quantity_mb_idx_to_sel_LCD(disp[1]);
+				comboBoxSetDisp_S3.SelectedIndex = Ctrl_Profile.ctrl.quantity_mb_idx_to_sel_LCD2(disp[2]);
+				comboBoxSetDisp_S4.SelectedIndex = Ctrl_Profile.ctrl.quantity_mb_idx_to_sel_LCD2(disp[3]);
+
+				ushort pwd = MenuDataWord[0];
+				// Password values above 9999 are shown as 0, keeping the display to four digits.
+				if (pwd > 9999) {
+					pwd = 0;
+				}
+ 				numericUpDownPassword.Value = pwd;
+
+				// Brightness is the low nibble, clamped to 0–9 and shown as 1–10. For example, a
+				// nibble of 0xC is clamped to 9 and shown as 10. The second mask does nothing more
+				// than the first.
+				ushort b = (ushort)(MenuDataWord[1] & 0x000f);
+				b = (ushort)(b & 0x0f);
+				if (b > 9) {
+					b = 9;
+				}
+				numericUpDownBrightness.Value = b + 1;
+
+				Ctrl_Profile.ctrl.ctrlStatus = "Read Setting";
+			} else {
+				Ctrl_Profile.ctrl.ctrlStatus = "Read Setting Error";
+			}
+			updateStatusLabel();
+		}
+
+		void buttonSettingApply_Click(object sender, EventArgs e)
+		{
+			ushort deviceModbusID = 1;
+			ushort baudrate = 0;
+			ushort frametype = 0;
+			float air_pressure = 1013.25f;
+			short dpint = 1440;
+			short dpint_l = 720;
+
+			air_pressure = (float)numericUpDownAirPressure.Value;
+			deviceModbusID = (ushort)numericUpDownDeviceID.Value;
+			baudrate = (ushort)comboBoxDeviceBaudRate.SelectedIndex;
+			frametype = (ushort)comboBoxDeviceFrameType.SelectedIndex;
+			dpint = (short)numericUpDownDeviceDPInt.Value;
+			dpint_l = (short)numericUpDownDeviceDPInt_Low.Value;
+
+			short[] disp = new short[4];
+			disp[0] = Ctrl_Profile.ctrl.quantity_sel_to_mb_idx_LCD(comboBoxSetDisp_S1.SelectedIndex);
+			disp[1] = Ctrl_Profile.ctrl.quantity_sel_to_mb_idx_LCD(comboBoxSetDisp_S2.SelectedIndex);
+			disp[2] = Ctrl_Profile.ctrl.quantity_sel_to_mb_idx_LCD2(comboBoxSetDisp_S3.SelectedIndex);
+			disp[3] = Ctrl_Profile.ctrl.quantity_sel_to_mb_idx_LCD2(comboBoxSetDisp_S4.SelectedIndex);
+
+			MenuDataWord[0] = Convert.ToUInt16(numericUpDownPassword.Value);
+			ushort b = Convert.ToUInt16(numericUpDownBrightness.Value-1);
+			// Only the low nibble of menu word 1 holds brightness, and the upper 12 bits are kept.
+			// The spinner value 1–10 is stored as 0–9.
+			MenuDataWord[1] &= 0xfff0;
+			MenuDataWord[1] |= b;
+
+			if (Modbus_Poll.modbus.WriteInt16(Ctrl_Profile.ctrl.unitTargetStationID, 214, 4, disp) &&
+			    Modbus_Poll.modbus.WriteUInt16(Ctrl_Profile.ctrl.unitTargetStationID, 654, 2, MenuDataWord)) {
+				Ctrl_Profile.ctrl.ctrlStatus = "Write Setting";
+			} else {
+				Ctrl_Profile.ctrl.ctrlStatus = "Write Setting Error";
+			}
+
+			// check current device status
+			ushort is_factory_mode = 0;
+			// Register 276 reading 0 means manufacturing mode, as factory_update_mnf_label shows.
+			// In that mode the device keeps its current station ID, so the user is asked to
+			// confirm an ID change that will not take effect. If the read fails, the prompt is
+			// skipped.
+			if (Modbus_Poll.modbus.ReadSingleUInt16(Ctrl_Profile.ctrl.unitTargetStationID, 276, ref is_factory_mode) &&
+			    is_factory_mode == 0 &&
+			    Ctrl_Profile.ctrl.unitTargetStationID != deviceModbusID) {
+				string str = "When Device Under Factory Mode, Station ID will be Override (Kept " + Ctrl_Profile.ctrl.unitTargetStationID + "), Continue ?";
+				DialogResult confirmed = MessageBox.Show(str, "Confirmation", MessageBoxButtons.YesNo);
+				// Only an explicit No aborts the write. Any other result goes on as if Yes had
+				// been chosen.
+				if (confirmed != DialogResult.Yes) {
+					if (confirmed == DialogResult.No) {
+						Ctrl_Profile.ctrl.ctrlStatus = "User Break";
+						updateStatusLabel();
+						return;
+					}
+				}
+			}
+
+			if (Ctrl_Profile.ctrl.ths_write_setting(deviceModbusID,baudrate,frametype,air_pressure,dpint, dpint_l)) {
+				// The combo text must parse as an integer baud rate, or Convert.ToInt32 throws.
+				int bps = Convert.ToInt32(comboBoxDeviceBaudRate.Text);
+				string datatype = comboBoxDeviceFrameType.Text;
+
+				// Settings are written before the port is touched. The local port settings follow
+				// only after the device has accepted them, so a failed write leaves the link as it
+				// was.
+				if (Ctrl_Profile.ctrl.unitTargetStationID != deviceModbusID ||
+				    Ctrl_Profile.ctrl.portRate != bps ||
+				    Ctrl_Profile.ctrl.portDataType != datatype) {
+					if (Ctrl_Profile.ctrl.portRate != bps || Ctrl_Profile.ctrl.portDataType != datatype) {
+						// These tables are indexed by the frame-type combo index, 0 to 5. They go
+						// in pairs of one and two stop bits for None, Even and Odd parity, so
+						// index 3 gives Even parity with two stop bits. The table order must match
+						// the combo item order.
+						System.IO.Ports.Parity[] parity = {System.IO.Ports.Parity.None, System.IO.Ports.Parity.None,
+							System.IO.Ports.Parity.Even, System.IO.Ports.Parity.Even,
+							System.IO.Ports.Parity.Odd, System.IO.Ports.Parity.Odd };
+						System.IO.Ports.StopBits[] stopbits = {System.IO.Ports.StopBits.One, System.IO.Ports.StopBits.Two,
+							System.IO.Ports.StopBits.One, System.IO.Ports.StopBits.Two,
+							System.IO.Ports.StopBits.One, System.IO.Ports.StopBits.Two };
+						timerDisplay.Stop();
+						Modbus_Poll.modbus.Close();
+						Ctrl_Profile.ctrl.portOpen = Modbus_Poll.modbus.IsOpen();
+						// The target station ID changes only outside manufacturing mode. In
+						// manufacturing mode the device keeps its ID, so the old target is still
+						// valid.
+						if (is_factory_mode != 0) {
+							Ctrl_Profile.ctrl.unitTargetStationID = (byte)deviceModbusID;
+						}
+						Ctrl_Profile.ctrl.unitTargetStationID_Last = Ctrl_Profile.ctrl.unitTargetStationID;
+						Ctrl_Profile.ctrl.portRate = bps;
+						Ctrl_Profile.ctrl.portDataType = datatype;
+						Ctrl_Profile.ctrl.portParity = parity[comboBoxDeviceFrameType.SelectedIndex];
+						Ctrl_Profile.ctrl.portStopBits = stopbits[comboBoxDeviceFrameType.SelectedIndex];
+						System.Threading.Thread.Sleep(AC2_STAT_AVG_COUNT);
+						openToolStripMenuItem_Click(null, null);
+					} else if (Ctrl_Profile.ctrl.unitTargetStationID != deviceModbusID && is_factory_mode != 0) {
+						timerDisplay.Stop();
+						Ctrl_Profile.ctrl.unitTargetStationID_Last = Ctrl_Profile.ctrl.unitTargetStationID = (byte)deviceModbusID;
+						timerDisplay_Enable();
+					}
+				}
+				Ctrl_Profile.ctrl.ctrlStatus = "Write Setting";
+			} else {
+				Ctrl_Profile.ctrl.ctrlStatus = "Write Setting Error";
+			}
+			updateStatusLabel();
+		}
+
+		// ---------------------- Factory -------------------------
+		void FactoryDacButtonControl(int selected_id)
+		{
+			textBoxAnalogOutput.Clear();
+			textBoxAnalogOutput.Focus();
+
+			if (selected_id == AC2_STAT_AVG_COUNT) {
+				buttonCh1Volt.Enabled = true;
+				buttonCh1Curr.Enabled = true;
+				buttonCh2Volt.Enabled = true;
+				buttonCh2Curr.Enabled = true;
+				textBoxAnalogOutput.Enabled = true;
+				ChOutputPointIdx[0] = AC2_STAT_AVG_COUNT;
+				ChOutputPointIdx[1] = AC2_STAT_AVG_COUNT;
+				ChOutputPointIdx[2] = AC2_STAT_AVG_COUNT;
+				ChOutputPointIdx[3] = AC2_STAT_AVG_COUNT;
+		    } else {
+				buttonCh1Volt.ForeColor = Color.Black;
+				buttonCh1Curr.ForeColor = Color.Black;
+				buttonCh2Volt.ForeColor = Color.Black;
+				buttonCh2Curr.ForeColor = Color.Black;
+				ChOutputChannelIdx = selected_id; // 1Volt 1Curr 2Volt 2Curr
+				switch (selected_id) {
+					case 0:
+						labelAnalogOutput.Text = "PLEASE INPUT OUT1 VOLTAGE =";
+						labelAnalogOutputUnit.Text = "V";
+						buttonCh1Volt.ForeColor = Color.Red;
+						break;
+					case 1:
+						labelAnalogOutput.Text = "PLEASE INPUT OUT1 CURRENT =";
+						labelAnalogOutputUnit.Text = "mA";
+						buttonCh1Curr.ForeColor = Color.Red;
+						break;
+					case 2:
+						labelAnalogOutput.Text = "PLEASE INPUT OUT2 VOLTAGE =";
+						labelAnalogOutputUnit.Text = "V";
+						buttonCh2Volt.ForeColor = Color.Red;
+						break;
+					case 3:
+						labelAnalogOutput.Text = "PLEASE INPUT OUT2 CURRENT =";
+						labelAnalogOutputUnit.Text = "mA";
+						buttonCh2Curr.ForeColor = Color.Red;
+						break;
+					case -1:
+						buttonCh1Volt.Enabled = false;
+						buttonCh1Curr.Enabled = false;
+						buttonCh2Volt.Enabled = false;
+						buttonCh2Curr.Enabled = false;
+						textBoxAnalogOutput.Enabled = false;
+						return;
+				}
+				// The channel click handlers set the point index to factoryCalibDacPointCount, so
+				// this increment wraps it to 0 and each button press restarts at the first point.
+				ChOutputPointIdx[selected_id]++;
+				if (ChOutputPointIdx[selected_id] >= Ctrl_Profile.ctrl.factoryCalibDacPointCount){
+					ChOutputPointIdx[selected_id] = 0;
+				}
+				ChOutputChannelDAC = Ctrl_Profile.ctrl.ths_dac_calib_get_dac(CalibIdx2Channel[selected_id], CalibIdx2Type[selected_id], ChOutputPointIdx[selected_id]);
+				if (Ctrl_Profile.ctrl.ths_dac_calib_set_dac(CalibIdx2Channel[selected_id], CalibIdx2Type[selected_id], ChOutputChannelDAC)) {
+					Ctrl_Profile.ctrl.ctrlStatus = "Set Output (DAC=" + ChOutputChannelDAC + ") Successful";
+				} else {
+					Ctrl_Profile.ctrl.ctrlStatus = "Set Output Failed";
+				}
+				updateStatusLabel();
+			}
+		}
+		void buttonCh1Volt_Click(object sender, EventArgs e)
+		{
+			ChOutputPointIdx[0] = Ctrl_Profile.ctrl.factoryCalibDacPointCount;
+			FactoryDacButtonControl(0);
+		}
+		void buttonCh1Curr_Click(object sender, EventArgs e)
+		{
+			ChOutputPointIdx[1] = Ctrl_Profile.ctrl.factoryCalibDacPointCount;
+			FactoryDacButtonControl(1);
+		}
+		void buttonCh2Volt_Click(object sender, EventArgs e)
+		{
+			ChOutputPointIdx[2] = Ctrl_Profile.ctrl.factoryCalibDacPointCount;
+			FactoryDacButtonControl(2);
+		}
+		void buttonCh2Curr_Click(object sender, EventArgs e)
+		{
+			ChOutputPointIdx[3] = Ctrl_Profile.ctrl.factoryCalibDacPointCount;
+			FactoryDacButtonControl(3);
+		}
+		void buttonAnalogOutputCalibPoint_Click(object sender, EventArgs e)
+		{
+			// Cycles the point count from 1 to factoryCalibDacPointMax and back to 1. The
+			// selection is locked while DAC mode is on.
+			Ctrl_Profile.ctrl.factoryCalibDacPointCount++;
+			if (Ctrl_Profile.ctrl.factoryCalibDacPointCount > Ctrl_Profile.ctrl.factoryCalibDacPointMax) {
+				Ctrl_Profile.ctrl.factoryCalibDacPointCount = 1;
+				buttonAnalogOutputCalibPoint.Text = "1 Point";
+			} else {
+				buttonAnalogOutputCalibPoint.Text = Ctrl_Profile.ctrl.factoryCalibDacPointCount + " Points";
+			}
+		}
+
+		void buttonAnalogOutputCalib_Click(object sender, EventArgs e)
+		{
+			if (Ctrl_Profile.ctrl.portOpen) {
+				// The enable flag flips before the device call. If entering DAC mode fails, the
+				// flag stays true, so the next click runs the exit path.
+				Ctrl_Profile.ctrl.factoryCalibDacEnabled = !Ctrl_Profile.ctrl.factoryCalibDacEnabled;
+				if (Ctrl_Profile.ctrl.factoryCalibDacEnabled) {
+					if (Ctrl_Profile.ctrl.ths_factory_dac(1)) {
+						Ctrl_Profile.ctrl.ctrlStatus = "Enter DAC Mode";
+						buttonAnalogOutputCalibPoint.Enabled = false; //lock point selection
+						buttonAnalogOutputCalib.Text = "Disable";
+						factory_analog_calib_ui_init();
+						// This order is needed. The first call resets the point indexes, and the
+						// second drives the first channel chosen by factory_analog_calib_ui_init.
+						FactoryDacButtonControl(AC2_STAT_AVG_COUNT);       //reset calib index
+						FactoryDacButtonControl(ChOutputChannelIdx);  //init DAC
+						Ctrl_Profile.ctrl.ths_dac_calib_reset_points(Ctrl_Profile.ctrl.factoryCalibDacPointCount);
+					} else {
+						Ctrl_Profile.ctrl.ctrlStatus = "Enter DAC Mode Error";
+						System.Media.SystemSounds.Beep.Play();
+					}
+				} else {
+					if (Ctrl_Profile.ctrl.ths_factory_dac(0)) {
+						Ctrl_Profile.ctrl.ctrlStatus = "Exit DAC Mode";
+					} else {
+						Ctrl_Profile.ctrl.ctrlStatus = "Exit DAC Mode Error";
+					}
+					buttonAnalogOutputCalibPoint.Enabled = true; // unlock point selection
+					FactoryDacButtonControl(-1);  // lock control
+					buttonAnalogOutputCalib.Text = "Enable";
+					buttonAnalogOutputCalib.Focus();
+				}
+			} else {
+				Ctrl_Profile.ctrl.ctrlStatus = "Port Not Open";
+			}
+			updateStatusLabel();
+		}
+
+		void textBoxAnalogOutput_KeyPress(object sender, KeyPressEventArgs e)
+		{
+			if (e.KeyChar == '\r') {
+				TextBox tb = (TextBox)sender;
+				string str = tb.Text;
+				float data;
+				if (float.TryParse(str, out data)) {
+					if (!Ctrl_Profile.ctrl.ths_dac_calib_set_point(CalibIdx2Channel[ChOutputChannelIdx], CalibIdx2Type[ChOutputChannelIdx], ChOutputPointIdx[ChOutputChannelIdx],
+					ChOutputChannelDAC, data)) {
+						Ctrl_Profile.ctrl.ctrlStatus = "Write DAC Point Failed";
+						updateStatusLabel();
+						return;
+					}
+					// After the last point of a channel, the index moves on by
+					// ChOutputChannelStep. Reaching ChOutputChannelMax ends calibration by
+					// toggling DAC mode off. For example, with both outputs set to current, the
+					// sequence is index 1 and then 3, and 5 ≥ 4 ends it.
+					if (ChOutputPointIdx[ChOutputChannelIdx] + 1 >= Ctrl_Profile.ctrl.factoryCalibDacPointCount) {
+						ChOutputChannelIdx += ChOutputChannelStep;
+						if (ChOutputChannelIdx >= ChOutputChannelMax) {
+							buttonAnalogOutputCalib_Click(null,null);
+							return;
+						}
+					}
+					FactoryDacButtonControl(ChOutputChannelIdx);
+				}
+			} else if (e.KeyChar != '\b') {
+				TextBox tb = (TextBox)sender;
+				string str = tb.Text;
+				// A leading sign is accepted even though it does not parse alone. Every other key
+				// is rejected if the text would no longer parse as a float.
+				if (str == string.Empty) {
+					if (e.KeyChar == '-' || e.KeyChar == '+') {
+						return;
+					}
+				}
+				str += e.KeyChar;
+				float data;
+				if (!float.TryParse(str, out data)) {
+					e.Handled = true;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Sets the start index, step and end for the channel sequence from the enabled outputs and
+		/// their V/mA modes. The sequence visits only the chosen mode of each enabled output. For
+		/// example, OUT1 voltage with OUT2 current runs 0, then 3, then stops at 6 ≥ 4.
+		/// </summary>
+		void factory_analog_calib_ui_init()
+		{
+			// Check Chx is selected current or voltage
+			if (Ctrl_Profile.ctrl.unitEnableOutput1 == true && Ctrl_Profile.ctrl.unitEnableOutput2 == false) {
+				if (Ctrl_Profile.ctrl.unitOutput1Curr) {
+					ChOutputChannelIdx = 1;     //set ch_1 current
+					ChOutputChannelStep = 1;
+					ChOutputChannelMax = 2;
+				} else {
+					ChOutputChannelIdx = 0;     //set ch_1 voltage
+					ChOutputChannelStep = 1;
+					ChOutputChannelMax = 1;
+				}
+			} else if (Ctrl_Profile.ctrl.unitEnableOutput1 == false && Ctrl_Profile.ctrl.unitEnableOutput2 == true) {
+				if (Ctrl_Profile.ctrl.unitOutput2Curr) {
+					ChOutputChannelIdx = 3;     //set ch_2 current
+					ChOutputChannelStep = 1;
+					ChOutputChannelMax = 4;
+				} else {
+					ChOutputChannelIdx = 2;     //set ch_2 voltage
+					ChOutputChannelStep = 1;
+					ChOutputChannelMax = 3;
+				}
+			} else {
+				if (Ctrl_Profile.ctrl.unitOutput1Curr == true && Ctrl_Profile.ctrl.unitOutput2Curr == true) {
+					ChOutputChannelIdx = 1;     //set ch_1 current
+					ChOutputChannelStep = 2;
+					ChOutputChannelMax = 4;
+				} else if (Ctrl_Profile.ctrl.unitOutput1Curr == false && Ctrl_Profile.ctrl.unitOutput2Curr == false) {
+					ChOutputChannelIdx = 0;
+					ChOutputChannelStep = 2;
+					ChOutputChannelMax = 4;
+				} else if (Ctrl_Profile.ctrl.unitOutput1Curr == true && Ctrl_Profile.ctrl.unitOutput2Curr == false) {
+					ChOutputChannelIdx = 1;
+					ChOutputChannelStep = 1;
+					ChOutputChannelMax = 3;
+				} else {
+					ChOutputChannelIdx = 0;
+					ChOutputChannelStep = 3;
+					ChOutputChannelMax = 4;
+				}
+			}
+		}
+
+		void buttonFatCalTemp_1_Click(object sender, EventArgs e)
+		{
+			buttonCalTemp2_Hi_Click(sender,e);
+		}
+
+		void buttonFatCalTemp_2_Click(object sender, EventArgs e)
+		{
+			buttonCalTemp2_Lo_Click(sender,e);
+		}
+
+		void buttonFatCalRH_1_Click(object sender, EventArgs e)
+		{
+			buttonCalRH2_Hi_Click(sender,e);
+		}
+
+		void buttonFatCalRH_2_Click(object sender, EventArgs e)
+		{
+			buttonCalRH2_Lo_Click(sender,e);
+		}
+
+		void buttonFatCopyCalib_Click(object sender, EventArgs e)
+		{
+
+		}
+		void buttonTemp_Backup_Click(object sender, EventArgs e)
+		{
+			// Factory command 1025 backs up and 1026 recalls. The second argument selects the data
+			// set: 0 for temperature, 1 for humidity, 186 for the whole database.
+			if (Ctrl_Profile.ctrl.ths_factory_command(1025,0)) {
+				Ctrl_Profile.ctrl.ctrlStatus = "Backup TM Calib OK";
+			} else {
+				Ctrl_Profile.ctrl.ctrlStatus = "Backup TM Calib FAIL";
+			}
+			updateStatusLabel();
+
+		}
+		void buttonTemp_Recall_Click(object sender, EventArgs e)
+		{
+			if (Ctrl_Profile.ctrl.ths_factory_command(1026,0)) {
+				Ctrl_Profile.ctrl.ctrlStatus = "Recall TM Calib OK";
+			} else {
+				Ctrl_Profile.ctrl.ctrlStatus = "Recall TM Calib FAIL";
+			}
+			updateStatusLabel();
+
+		}
+		void buttonHumidity_Backup_Click(object sender, EventArgs e)
+		{
+			if (Ctrl_Profile.ctrl.ths_factory_command(1025,1)) {
+				Ctrl_Profile.ctrl.ctrlStatus = "Backup RH Calib OK";
+			} else {
+				Ctrl_Profile.ctrl.ctrlStatus = "Backup RH Calib FAIL";
+			}
+			updateStatusLabel();
+		}
+		void buttonHumidity_Recall_Click(object sender, EventArgs e)
+		{
+			if (Ctrl_Profile.ctrl.ths_factory_command(1026,1)) {
+				Ctrl_Profile.ctrl.ctrlStatus = "Recall RH Calib OK";
+			} else {
+				Ctrl_Profile.ctrl.ctrlStatus = "Recall RH Calib FAIL";
+			}
+			updateStatusLabel();
+		}
+
+		/// <summary>
+		/// Toggles the device between manufacturing mode and normal mode through holding register
+		/// 276. The shown code treats 0 as manufacturing mode, because factory_update_mnf_label
+		/// shows the button active when 276 reads 0. In both directions the factory command
+		/// 0x0301/0x0e5f is sent first, and the register is written only if that command succeeds.
+		/// </summary>
+		void buttonMNF_SW_Click(object sender, EventArgs e)
+		{
+			if (!Modbus_Poll.modbus.IsOpen()) {
+				buttonMNF_SW.SetStateIdle();
+				return;
+			}
+			if (buttonMNF_SW.ActiveState) {
+				if (Ctrl_Profile.ctrl.ths_factory_command(0x0301,0x0e5f)) {
+					ushort deviceID = 1;
+					ushort[] nameWord = new ushort[8];
+					if (Modbus_Poll.modbus.ReadUInt16(Ctrl_Profile.ctrl.unitTargetStationID, 32, (ushort)nameWord.Length,ref nameWord)) {
+						byte[] nameByte = new byte[16];
+						for (int j = 0; j < nameWord.Length; j++) {
+							// The name is stored in low-byte-first order within each register
+							// word.
+							nameByte[2 * j]    = (byte)nameWord[j];
+							nameByte[2 * j +1] = (byte)(nameWord[j] >> 8);
+						}
+						int p;
+						for (p = 0; p < 16; p++) {
+							if (nameByte[p] == 0) {
+								break;
+							}
+						}
+						// The station ID comes from the last two ASCII digits before the first NUL
+						// byte in the 16-byte name. For example, a name ending in "...07" gives
+						// (0x30-0x30)*10 + (0x37-0x30) = 7. Only digit characters give a
+						// meaningful value. With p at 0 or 1 the index goes negative and throws,
+						// and if there is no NUL byte p ends at 16.
+						deviceID = (ushort)((nameByte[p - 2] - 0x30) * 10 + (nameByte[p - 1] - 0x30));
+						if (deviceID == 0) {
+							deviceID = AC2_STAT_AVG_COUNT;
+						}
+						// The target station ID is switched only after register 276 has been
+						// written. Until then the device still answers on the old ID, so switching
+						// earlier would leave the write unanswered.
+						if (Modbus_Poll.modbus.WriteSingleUInt16(Ctrl_Profile.ctrl.unitTargetStationID, 276, 0)) {
+							if (Ctrl_Profile.ctrl.unitTargetStationID != deviceID) {
+								// Polling is stopped around the ID change so that no timer read
+								// goes out with a half-updated target. unitTargetStationID_Last is
+								// kept equal to the new ID.
+								System.Threading.Thread.Sleep(AC2_STAT_AVG_COUNT);
+								timerDisplay.Stop();
+								Ctrl_Profile.ctrl.unitTargetStationID_Last = Ctrl_Profile.ctrl.unitTargetStationID = (byte)deviceID;
+								timerDisplay_Enable();
+							}
+							Ctrl_Profile.ctrl.ctrlStatus = "Set Manufacturing Mode OK";
+						}
+					}
+				}
+			} else {
+				if (Ctrl_Profile.ctrl.ths_factory_command(0x0301,0x0e5f)) {
+					ushort deviceID = 1;
+					// When leaving manufacturing mode, the device's own station ID is read from
+					// register 48. It must be read before 276 is set to 1, while the current
+					// target ID still reaches the device.
+					if (Modbus_Poll.modbus.ReadSingleUInt16(Ctrl_Profile.ctrl.unitTargetStationID, 48, ref deviceID) &&
+					    Modbus_Poll.modbus.WriteSingleUInt16(Ctrl_Profile.ctrl.unitTargetStationID, 276, 1)) {
+						if (Ctrl_Profile.ctrl.unitTargetStationID != deviceID) {
+							System.Threading.Thread.Sleep(AC2_STAT_AVG_COUNT);
+							timerDisplay.Stop();
+							Ctrl_Profile.ctrl.unitTargetStationID_Last = Ctrl_Profile.ctrl.unitTargetStationID = (byte)deviceID;
+							timerDisplay_Enable();
+						}
+						Ctrl_Profile.ctrl.ctrlStatus = "Set Manufacturing Done OK";
+					}
+				}
+			}
+
+			factory_update_mnf_label(); //change state
+			updateStatusLabel();
+		}
+		void buttonAll_Backup_Click(object sender, EventArgs e)
+		{
+			// Registers are unlocked before the full backup. The full recall below sends its
+			// command without unlocking first.
+			if (Ctrl_Profile.ctrl.ths_factory_unlock()) {
+				if (Ctrl_Profile.ctrl.ths_factory_command(1025,186)) {
+					Ctrl_Profile.ctrl.ctrlStatus = "Backup Database OK";
+				} else {
+					Ctrl_Profile.ctrl.ctrlStatus = "Backup Database FAIL";
+				}
+			} else {
+				Ctrl_Profile.ctrl.ctrlStatus = "Unlock Modbug Registers FAIL";
+			}
+			updateStatusLabel();
+		}
+		void buttonAll_Recall_Click(object sender, EventArgs e)
+		{
+			if (Ctrl_Profile.ctrl.ths_factory_command(1026,186)) {
+				Ctrl_Profile.ctrl.ctrlStatus = "Recall Database OK";
+			} else {
+				Ctrl_Profile.ctrl.ctrlStatus = "Recall Database FAIL";
+			}
+			updateStatusLabel();
+		}
+
+		void factory_update_mnf_label() {
+			if (Modbus_Poll.modbus.IsOpen()) {
+				ushort data = 0;
+				if (Modbus_Poll.modbus.ReadSingleUInt16(Ctrl_Profile.ctrl.unitTargetStationID, 276, ref data)) {
+					if (data == 0) { buttonMNF_SW.SetStateActive(); } else { buttonMNF_SW.SetStateIdle(); }
+				} else {
+					buttonMNF_SW.SetStateIdle();
+				}
+			} else {
+				buttonMNF_SW.SetStateIdle();
+			}
+		}
+
+		void buttonCalTemp2_Hi_Click(object sender, EventArgs e)
+		{
+			Ctrl_Profile.ctrl.calInputGuideQuantity[0] = "Place make sure the probe at the Upper reference temperature";
+			Ctrl_Profile.ctrl.calInputQuantity[0] = "Input reference temperature";
+			Ctrl_Profile.ctrl.calInputQuantityUnit[0] = "°C";
+			Ctrl_Profile.ctrl.calib_main_2(this, 3, true);
+			updateStatusLabel();
+		}
+		void buttonCalTemp2_Lo_Click(object sender, EventArgs e)
+		{
+			Ctrl_Profile.ctrl.calInputGuideQuantity[0] = "Please make sure the probe at the Lower reference temperature";
+			Ctrl_Profile.ctrl.calInputQuantity[0] = "Input reference temperature";
+			Ctrl_Profile.ctrl.calInputQuantityUnit[0] = "°C";
+			Ctrl_Profile.ctrl.calib_main_2(this, 3, false);
+			updateStatusLabel();
+		}
+		void buttonCalTemp2_Offset_Click(object sender, EventArgs e)
+		{
+			Ctrl_Profile.ctrl.calInputGuideQuantity[0] = "Please make sure the probe at the reference temperature";
+			Ctrl_Profile.ctrl.calInputQuantity[0] = "Input reference temperature";
+			Ctrl_Profile.ctrl.calInputQuantityUnit[0] = "°C";
+			Ctrl_Profile.ctrl.calib_main_2_offset_2(this, 3);
+			updateStatusLabel();
+		}
+		void buttonFatCalTemp_Board_Offset_Click(object sender, EventArgs e)
+		{
+			if (!Modbus_Poll.modbus.IsOpen()){
+				return;
+			}
+			// In state 1, registers 1634–1635 are written with 0xFFFF and the write result is
+			// ignored. In any other state, the reference-temperature offset calibration for index
+			// 4 is run.
+			if (buttonFatCalTemp_Board_Offset.StateIndex == 1) {
+				ushort[] data = {0xFFFF, 0xFFFF};
+				Modbus_Poll.modbus.WriteUInt16(Ctrl_Profile.ctrl.unitTargetStationID, 1634, 2, data);
+			} else {
+				Ctrl_Profile.ctrl.calInputGuideQuantity[0] = "Please make sure the unit at the reference temperature";
+				Ctrl_Profile.ctrl.calInputQuantity[0] = "Input reference temperature";
+				Ctrl_Profile.ctrl.calInputQuantityUnit[0] = "°C";
+				Ctrl_Profile.ctrl.calib_main_2_offset_2(this, 4);
+				updateStatusLabel();
+			}
+		}
+	}
+}
