@@ -2,7 +2,9 @@ namespace UI01
 {
 	using System;
 	using System.Drawing;
+	using System.IO;
 	using System.Windows.Forms;
+	using TE.Controls;
 
 	public partial class FormMain : Form
 	{
@@ -121,6 +123,165 @@ namespace UI01
 				}
 			}
 			return Ctrl_Profile.ctrl.quantity_upper[idx];
+		}
+
+		// ---------------------- Output -------------------------
+		void radioButtonVolt1_CheckedChanged(object sender, EventArgs e)
+		{
+			if (radioButtonVolt1.Checked) {
+				comboBoxAnalogRange1.Items.Clear();
+				foreach (string item in voltage_ranges) {
+					comboBoxAnalogRange1.Items.Add(item);
+				}
+				comboBoxAnalogRange1.SelectedIndex = output_analogOutRange_to_idx(OutputCfg[0].lowerOutRange, OutputCfg[0].upperOutRange, 1);
+			}
+		}
+
+		void radioButtonVolt2_CheckedChanged(object sender, EventArgs e)
+		{
+			if (radioButtonVolt2.Checked) {
+				comboBoxAnalogRange2.Items.Clear();
+				foreach (string item in voltage_ranges) {
+					comboBoxAnalogRange2.Items.Add(item);
+				}
+				comboBoxAnalogRange2.SelectedIndex = output_analogOutRange_to_idx(OutputCfg[1].lowerOutRange, OutputCfg[1].upperOutRange, 2);
+			}
+		}
+
+		int output_analogOutRange_to_idx(ushort lower, ushort upper, int ch)
+		{
+			bool curr = (ch == 1 ? radioButtonCurr1 : radioButtonCurr2).Checked;
+			ushort[] lo = curr ? current_range_lower : voltage_range_lower;
+			ushort[] hi = curr ? current_range_upper : voltage_range_upper;
+			for (int i = 0; i < lo.Length; i++) {
+				if (lo[i] == lower && hi[i] == upper) {
+					return i;
+				}
+			}
+			return -1;
+		}
+
+		// Register offsets of the spinners that output_values returns, in the same order.
+		static readonly int[] OutputValueReg = { 4, 5, 7, 8, 9, 10, 11 };
+
+		NumericUpDown[] output_values(int ch)
+		{
+			if (ch == 1) {
+				return new NumericUpDown[] { numericUpDownAnalogLower1, numericUpDownAnalogUpper1, numericUpDownSwitchLower1, numericUpDownSwitchUpper1,
+					numericUpDownLevelLower1, numericUpDownLevelUpper1, numericUpDownResponseRate1 };
+			}
+			return new NumericUpDown[] { numericUpDownAnalogLower2, numericUpDownAnalogUpper2, numericUpDownSwitchLower2, numericUpDownSwitchUpper2,
+				numericUpDownLevelLower2, numericUpDownLevelUpper2, numericUpDownResponseRate2 };
+		}
+
+		bool output1_read_config()
+		{
+			return output_read_config(1);
+		}
+
+		bool output2_read_config()
+		{
+			return output_read_config(2);
+		}
+
+		/// <summary>
+		/// The V/mA handler is called even when the choice did not change, so the range list is
+		/// filled. The device's values then overwrite the handlers' presets; quantities above
+		/// Modbus index 8 read their limits unsigned, as in output_range_auto_conversion.
+		/// </summary>
+		bool output_read_config(int ch)
+		{
+			ushort[] buf = new ushort[12];
+			if (!Modbus_Poll.modbus.ReadUInt16(Ctrl_Profile.ctrl.unitTargetStationID, (ushort)(ch == 1 ? 384 : 400), 12, ref buf)) {
+				return false;
+			}
+			OutputConfig cfg = OutputCfg[ch - 1];
+			cfg.FromRegisters(buf);
+			bool curr = cfg.outputType == 1;
+			int sel = Ctrl_Profile.ctrl.quantity_mb_idx_to_sel(cfg.phyQuantity);
+			if (ch == 1) {
+				Ctrl_Profile.ctrl.unitOutput1Curr = curr;
+				comboBoxQuantity1.SelectedIndex = sel;
+				radioButtonCurr1.Checked = curr;
+				radioButtonVolt1.Checked = !curr;
+				if (curr) {
+					radioButtonCurr1_CheckedChanged(null, null);
+				} else {
+					radioButtonVolt1_CheckedChanged(null, null);
+				}
+				checkBoxAlarmEnable1.Checked = cfg.alarmEnable != 0;
+			} else {
+				Ctrl_Profile.ctrl.unitOutput2Curr = curr;
+				comboBoxQuantity2.SelectedIndex = sel;
+				radioButtonCurr2.Checked = curr;
+				radioButtonVolt2.Checked = !curr;
+				if (curr) {
+					radioButtonCurr2_CheckedChanged(null, null);
+				} else {
+					radioButtonVolt2_CheckedChanged(null, null);
+				}
+				checkBoxAlarmEnable2.Checked = cfg.alarmEnable != 0;
+			}
+			NumericUpDown[] num = output_values(ch);
+			for (int i = 0; i < num.Length; i++) {
+				int v = cfg.phyQuantity > 8 ? (int)buf[OutputValueReg[i]] : (short)buf[OutputValueReg[i]];
+				num[i].Value = Math.Max(num[i].Minimum, Math.Min(num[i].Maximum, (decimal)v));
+			}
+			return true;
+		}
+
+		void output_apply_config(int ch)
+		{
+			int sel = (ch == 1 ? comboBoxQuantity1 : comboBoxQuantity2).SelectedIndex;
+			int range = (ch == 1 ? comboBoxAnalogRange1 : comboBoxAnalogRange2).SelectedIndex;
+			bool curr = (ch == 1 ? radioButtonCurr1 : radioButtonCurr2).Checked;
+			ushort[] regs = new ushort[12];
+			if (sel >= 0 && range >= 0) {
+				regs[0] = (ushort)Ctrl_Profile.ctrl.quantity_sel_to_mb_idx(sel);
+				regs[1] = (ushort)(curr ? 1 : 0);
+				regs[2] = curr ? current_range_lower[range] : voltage_range_lower[range];
+				regs[3] = curr ? current_range_upper[range] : voltage_range_upper[range];
+				regs[6] = (ushort)((ch == 1 ? checkBoxAlarmEnable1 : checkBoxAlarmEnable2).Checked ? 1 : 0);
+				NumericUpDown[] num = output_values(ch);
+				for (int i = 0; i < num.Length; i++) {
+					regs[OutputValueReg[i]] = (ushort)(int)num[i].Value;
+				}
+			}
+			if (sel >= 0 && range >= 0 &&
+			    Modbus_Poll.modbus.WriteUInt16(Ctrl_Profile.ctrl.unitTargetStationID, (ushort)(ch == 1 ? 384 : 400), 12, regs)) {
+				OutputCfg[ch - 1].FromRegisters(regs);
+				if (ch == 1) {
+					Ctrl_Profile.ctrl.unitOutput1Curr = curr;
+				} else {
+					Ctrl_Profile.ctrl.unitOutput2Curr = curr;
+				}
+				Ctrl_Profile.ctrl.ctrlStatus = "Write Output " + ch + " Config";
+			} else {
+				Ctrl_Profile.ctrl.ctrlStatus = "Write Output " + ch + " Config Error";
+			}
+			updateStatusLabel();
+		}
+
+		void buttonOutputRead1_Click(object sender, EventArgs e)
+		{
+			Ctrl_Profile.ctrl.ctrlStatus = output1_read_config() ? "Read Output 1 Config" : "Read Output 1 Config Error";
+			updateStatusLabel();
+		}
+
+		void buttonOutputRead2_Click(object sender, EventArgs e)
+		{
+			Ctrl_Profile.ctrl.ctrlStatus = output2_read_config() ? "Read Output 2 Config" : "Read Output 2 Config Error";
+			updateStatusLabel();
+		}
+
+		void buttonOutputApply1_Click(object sender, EventArgs e)
+		{
+			output_apply_config(1);
+		}
+
+		void buttonOutputApply2_Click(object sender, EventArgs e)
+		{
+			output_apply_config(2);
 		}
 
 		// ---------------------- Setting -------------------------
@@ -746,6 +907,218 @@ namespace UI01
 				Ctrl_Profile.ctrl.calInputQuantityUnit[0] = "°C";
 				Ctrl_Profile.ctrl.calib_main_2_offset_2(this, 4);
 				updateStatusLabel();
+			}
+		}
+
+		// ---------------------- Calib -------------------------
+		void buttonCalRH2_Hi_Click(object sender, EventArgs e)
+		{
+			Ctrl_Profile.ctrl.calInputGuideQuantity[0] = "Please make sure the probe at the Upper reference humidity";
+			Ctrl_Profile.ctrl.calInputQuantity[0] = "Input reference humidity";
+			Ctrl_Profile.ctrl.calInputQuantityUnit[0] = "%RH";
+			Ctrl_Profile.ctrl.calib_main_2(this, 2, true);
+			updateStatusLabel();
+		}
+		void buttonCalRH2_Lo_Click(object sender, EventArgs e)
+		{
+			Ctrl_Profile.ctrl.calInputGuideQuantity[0] = "Please make sure the probe at the Lower reference humidity";
+			Ctrl_Profile.ctrl.calInputQuantity[0] = "Input reference humidity";
+			Ctrl_Profile.ctrl.calInputQuantityUnit[0] = "%RH";
+			Ctrl_Profile.ctrl.calib_main_2(this, 2, false);
+			updateStatusLabel();
+		}
+
+		/// <summary>
+		/// Shows the RH book (900) or the T book (950): a point count (0–8), then that many
+		/// (measured, reference) float pairs. The list is left empty when the read fails.
+		/// </summary>
+		void ModbusToUI(bool rh)
+		{
+			ListBox list = rh ? listBoxBookRH : listBoxBookTM;
+			ushort addr = (ushort)(rh ? 900 : 950);
+			ushort count = 0;
+			float[] book = new float[16];
+			if (!Ctrl_Profile.ctrl.portOpen ||
+			    !Modbus_Poll.modbus.ReadSingleUInt16(Ctrl_Profile.ctrl.unitTargetStationID, addr, ref count) ||
+			    count > 8 ||
+			    (count > 0 && !Modbus_Poll.modbus.ReadFloat(Ctrl_Profile.ctrl.unitTargetStationID, (ushort)(addr + 1), (ushort)(2 * count), ref book))) {
+				count = 0;
+			}
+			list.Items.Clear();
+			for (int i = 0; i < count; i++) {
+				list.Items.Add((i + 1) + ": " + book[2 * i] + " -> " + book[2 * i + 1]);
+			}
+			if (rh) {
+				InterbBookRH_DataCount = count;
+			}
+		}
+
+		// ---------------------- Info -------------------------
+		// The captions of the Info page, in the order of InfoLabels.
+		static readonly string[] InfoCaptions = {
+			"Model", "Firmware", "Checksum", "Serial No.", "Calibration Date", "Sensor Type", "Version (Asm, Hw)",
+			"Dew Point", "RS-485", "T Range", "Td Range",
+			"OUT1 Voltage (V)", "OUT1 Current (mA)", "OUT2 Voltage (V)", "OUT2 Current (mA)",
+			"RH Upper Period", "RH Lower Period", "RH Upper Tadc", "RH Lower Tadc", "RH Upper (%RH)", "RH Lower (%RH)",
+			"T Upper Tadc", "T Lower Tadc", "T Upper (°C)", "T Lower (°C)", "OUT1 Span", "OUT2 Span" };
+
+		Label[] InfoLabels()
+		{
+			return new Label[] {
+				labelInfo_ModelName, labelInfo_FwVer, labelInfo_FwChkSum, labelInfo_SerialNo, labelInfo_RHCalDate, labelInfo_SensorType, labelVersionHwAsm,
+				labelInfo_DP, labelInfo_485, labelInfo_TM_Range, labelInfo_DP_Range,
+				labelInfo_DAC1_Volt, labelInfo_DAC1_Curr, labelInfo_DAC2_Volt, labelInfo_DAC2_Curr,
+				labelInfo_H_H_Period, labelInfo_H_L_Period, labelInfo_H_H_Tadc, labelInfo_H_L_Tadc, labelInfo_H_H_Humidity, labelInfo_H_L_Humidity,
+				labelInfo_T_H_Tadc, labelInfo_T_L_Tadc, labelInfo_T_H_Temperature, labelInfo_T_L_Temperature, labelInfo_OUT1_Range, labelInfo_OUT2_Range };
+		}
+
+		void buttonInfo_Write_Click(object sender, EventArgs e)
+		{
+			SaveFileDialog dlg = new SaveFileDialog();
+			dlg.Filter = "Text files (*.txt)|*.txt|All files (*.*)|*.*";
+			if (dlg.ShowDialog(this) != DialogResult.OK) {
+				return;
+			}
+			Label[] labels = InfoLabels();
+			string[] lines = new string[labels.Length];
+			for (int i = 0; i < labels.Length; i++) {
+				lines[i] = InfoCaptions[i] + ": " + labels[i].Text;
+			}
+			try {
+				File.WriteAllLines(dlg.FileName, lines);
+				Ctrl_Profile.ctrl.ctrlStatus = "Write Info OK";
+			} catch (Exception) {
+				Ctrl_Profile.ctrl.ctrlStatus = "Write Info Failed";
+			}
+			updateStatusLabel();
+		}
+
+		void buttonInfo_Open_Click(object sender, EventArgs e)
+		{
+			OpenFileDialog dlg = new OpenFileDialog();
+			dlg.Filter = "Text files (*.txt)|*.txt|All files (*.*)|*.*";
+			if (dlg.ShowDialog(this) != DialogResult.OK) {
+				return;
+			}
+			Label[] labels = InfoLabels();
+			try {
+				foreach (string line in File.ReadAllLines(dlg.FileName)) {
+					int p = line.IndexOf(": ");
+					int i = p < 0 ? -1 : Array.IndexOf(InfoCaptions, line.Substring(0, p));
+					if (i >= 0) {
+						labels[i].Text = line.Substring(p + 2);
+					}
+				}
+				Ctrl_Profile.ctrl.ctrlStatus = "Open Info OK";
+			} catch (Exception) {
+				Ctrl_Profile.ctrl.ctrlStatus = "Open Info Failed";
+			}
+			updateStatusLabel();
+		}
+
+		// ---------------------- Engineer -------------------------
+		void buttonENG1_adjRH_Enable_Click(object sender, EventArgs e)
+		{
+			if (buttonENG1_adjRH_Enable.ActiveState) {
+				eng1_checkflag_status |= 0x0002;
+			} else {
+				eng1_checkflag_status &= 0xfffd;
+			}
+			if (Modbus_Poll.modbus.WriteSingleUInt16(Ctrl_Profile.ctrl.unitTargetStationID, 512, eng1_checkflag_status)) {
+				Ctrl_Profile.ctrl.ctrlStatus = "Write Associated RH Enable OK";
+			} else {
+				Ctrl_Profile.ctrl.ctrlStatus = "Write Associated RH Enable Failed";
+			}
+			updateStatusLabel();
+		}
+
+		void buttonBroadcast_SW_Click(object sender, EventArgs e)
+		{
+			broadcast_button_update(buttonBroadcast_SW);
+		}
+
+		void buttonLinearBroadcast_Click(object sender, EventArgs e)
+		{
+			broadcast_button_update(buttonLinearBroadcast);
+		}
+
+		void broadcast_button_update(StateButton button)
+		{
+			if (button.ActiveState && Modbus_Poll.modbus.IsOpen()) {
+				timerBroadcast.Start();
+				return;
+			}
+			button.SetStateIdle();
+			if (!buttonBroadcast_SW.ActiveState && !buttonLinearBroadcast.ActiveState) {
+				timerBroadcast.Stop();
+			}
+		}
+
+		void timerBroadcast_Tick(object sender, EventArgs e)
+		{
+			if (buttonBroadcast_SW.ActiveState) {
+				Modbus_Poll.modbus.WriteSingleUInt16(0, 603, broadcastCounter++);
+			}
+			if (buttonLinearBroadcast.ActiveState) {
+				float rh;
+				if (float.TryParse(textBox_ENG1_adjRH.Text, out rh)) {
+					Modbus_Poll.modbus.WriteSingleFloat(0, 40992, rh);
+				} else {
+					buttonLinearBroadcast.SetStateIdle();
+					broadcast_button_update(buttonLinearBroadcast);
+					Ctrl_Profile.ctrl.ctrlStatus = "Linear Broadcast Stopped, Associated RH Is Not A Number";
+					updateStatusLabel();
+				}
+			}
+		}
+
+		void buttonModbusEchoTest_Click(object sender, EventArgs e)
+		{
+			bModbusEchoTest_Enable = buttonModbusEchoTest.ActiveState;
+			ModbusEchoTest(bModbusEchoTest_Enable);
+		}
+
+		void ModbusEchoTest(bool on)
+		{
+			if (on) {
+				echoData = 0;
+				echoOK = echoFailed = 0;
+				timerEchoTest.Start();
+			} else {
+				timerEchoTest.Stop();
+				buttonModbusEchoTest.SetStateIdle();
+			}
+		}
+
+		void timerEchoTest_Tick(object sender, EventArgs e)
+		{
+			if (Modbus_Poll.modbus.Echo(Ctrl_Profile.ctrl.unitTargetStationID, echoData++)) {
+				echoOK++;
+			} else {
+				echoFailed++;
+			}
+			Ctrl_Profile.ctrl.ctrlStatus = "Echo Test OK " + echoOK + ", Failed " + echoFailed;
+			updateStatusLabel();
+		}
+
+		void buttonENG2_Filter_Check_Click(object sender, EventArgs e)
+		{
+			ushort depth = 0;
+			if (Modbus_Poll.modbus.ReadSingleUInt16(Ctrl_Profile.ctrl.unitTargetStationID, 620, ref depth)) {
+				labelENG2_Filter.Text = depth.ToString();
+			} else {
+				labelENG2_Filter.Text = "N/A";
+			}
+		}
+
+		void buttonAC2_Ctrl_Read_Click(object sender, EventArgs e)
+		{
+			float[] gas = new float[2];
+			if (Modbus_Poll.modbus.ReadFloat(Ctrl_Profile.ctrl.unitTargetStationID, 630, 2, ref gas)) {
+				labelAC2_GasLow.Text = gas[0].ToString("F2");
+				labelAC2_GasHigh.Text = gas[1].ToString("F2");
+			} else {
+				labelAC2_GasLow.Text = labelAC2_GasHigh.Text = "N/A";
 			}
 		}
 	}

@@ -9,6 +9,45 @@ namespace UI01
 {
     public partial class FormMain : Form
     {
+        const int AC2_STAT_AVG_COUNT = 100;
+        const string ModelCode = "UI01";
+
+        ushort[] MenuDataWord = new ushort[2];
+        int[] ChOutputPointIdx = new int[4];
+        int ChOutputChannelIdx, ChOutputChannelStep, ChOutputChannelMax;
+        ushort ChOutputChannelDAC;
+        int[] CalibIdx2Channel = { 1, 1, 2, 2 };
+        int[] CalibIdx2Type = { 0, 1, 0, 1 };
+        float _calib_Tsensor;
+        ushort eng1_checkflag_status;
+        int InterbBookRH_DataCount;
+        bool bModbusEchoTest_Enable;
+        ushort broadcastCounter;
+        ushort echoData;
+        int echoOK, echoFailed;
+
+        string[] OutputDisplayFormat = { "F1", "F1" };
+        OutputConfig[] OutputCfg = { new OutputConfig(), new OutputConfig() };
+        // Out range bounds: µA for current, mV for voltage, by list position.
+        string[] current_ranges = { "4-20mA", "0-20mA" };
+        ushort[] current_range_lower = { 4000, 0 };
+        ushort[] current_range_upper = { 20000, 20000 };
+        string[] voltage_ranges = { "0-10V", "0-5V", "1-5V" };
+        ushort[] voltage_range_lower = { 0, 0, 1000 };
+        ushort[] voltage_range_upper = { 10000, 5000, 5000 };
+
+        bool _plot_init, _plot_empty;
+        int _plot_channel_num;
+        string[] _plot_ch_name;
+        int _plot_x;
+
+        public FormMain()
+        {
+            InitializeComponent();
+            InitFormTitle();
+            updateStatusLabel();
+        }
+
         /// <summary>
         /// Runs when a tab is selected. It loads that tab's data from the device and always
         /// finishes by refreshing the status label. Each branch returns, so only one page name is
@@ -931,5 +970,155 @@ namespace UI01
             updateStatusLabel();
         }
 
+        private void tabControlMain_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            InitSelectedTab(tabControlMain.SelectedTab.Name);
+        }
+
+        private void updateStatusLabel()
+        {
+            toolStripStatusLabelStatus.Text = Ctrl_Profile.ctrl.ctrlStatus;
+        }
+
+        /// <summary>
+        /// Resumes polling only on a plot that was built for the present target station.
+        /// </summary>
+        private void timerDisplay_Enable()
+        {
+            if (_plot_init && Ctrl_Profile.ctrl.unitTargetStationID == Ctrl_Profile.ctrl.unitTargetStationID_Last)
+            {
+                timerDisplay.Start();
+            }
+            InitFormTitle();
+        }
+
+        private void timerDisplay_Tick(object sender, EventArgs e)
+        {
+            float[] buf = new float[2];
+            if (!Modbus_Poll.modbus.ReadFloat(Ctrl_Profile.ctrl.unitTargetStationID, 0, 2, ref buf))
+            {
+                timerDisplay.Stop();
+                InitFormTitle();
+                Ctrl_Profile.ctrl.ctrlStatus = "Modbus Communication Error, Stop Polling.";
+                updateStatusLabel();
+                return;
+            }
+
+            // Enabled channels are packed from slot 0 up, as the plot was built.
+            float[] y = new float[2];
+            int n = 0;
+            if (Ctrl_Profile.ctrl.unitEnableOutput1 == true)
+            {
+                display_ch1(buf[0]);
+                y[n++] = buf[0];
+            }
+            if (Ctrl_Profile.ctrl.unitEnableOutput2 == true)
+            {
+                display_ch2(buf[1]);
+                y[n++] = buf[1];
+            }
+            Array.Resize(ref y, n);
+            plot_add(y);
+        }
+
+        private void display_ch1(float v)
+        {
+            labelValue1.Text = v.ToString(OutputDisplayFormat[0]);
+        }
+
+        private void display_ch2(float v)
+        {
+            labelValue2.Text = v.ToString(OutputDisplayFormat[1]);
+        }
+
+        private void plot_ctrl_Visible(bool visible)
+        {
+            zedGraphControlPlot.Visible = visible;
+        }
+
+        private void plot_init(string[] name, string[] unit, Color[] color, int xStart, int symbolSize, int lineWidth, double yMin, double yMax)
+        {
+            ZedGraph.GraphPane pane = zedGraphControlPlot.GraphPane;
+            pane.CurveList.Clear();
+            pane.Title.Text = "";
+            pane.XAxis.Title.Text = "Sample";
+            pane.YAxis.Title.Text = "";
+            for (int i = 0; i < name.Length; i++)
+            {
+                ZedGraph.LineItem curve = pane.AddCurve(name[i] + " " + unit[i], new ZedGraph.PointPairList(), color[i], ZedGraph.SymbolType.Circle);
+                curve.Symbol.Size = symbolSize;
+                curve.Line.Width = lineWidth;
+            }
+            pane.YAxis.Scale.Min = yMin;
+            pane.YAxis.Scale.Max = yMax;
+            _plot_x = xStart;
+            _plot_init = true;
+            _plot_empty = true;
+            _plot_channel_num = name.Length;
+            _plot_ch_name = name;
+            zedGraphControlPlot.AxisChange();
+            zedGraphControlPlot.Invalidate();
+        }
+
+        /// <summary>
+        /// Appends one sample to each curve. The y scale starts at plot_init's range and only
+        /// widens to take in a value outside it.
+        /// </summary>
+        private void plot_add(float[] y)
+        {
+            ZedGraph.GraphPane pane = zedGraphControlPlot.GraphPane;
+            for (int i = 0; i < pane.CurveList.Count && i < y.Length; i++)
+            {
+                pane.CurveList[i].AddPoint(_plot_x, y[i]);
+                pane.YAxis.Scale.Min = Math.Min(pane.YAxis.Scale.Min, y[i]);
+                pane.YAxis.Scale.Max = Math.Max(pane.YAxis.Scale.Max, y[i]);
+            }
+            _plot_x++;
+            _plot_empty = false;
+            zedGraphControlPlot.AxisChange();
+            zedGraphControlPlot.Invalidate();
+        }
+
+        private float ushort_to_float_div_100(ushort v)
+        {
+            return v / 100f;
+        }
+
+    }
+
+    /// <summary>
+    /// One output's configuration block, registers 384–395 (output 1) or 400–411 (output 2) in
+    /// register order.
+    /// </summary>
+    public class OutputConfig
+    {
+        public ushort phyQuantity;
+        public ushort outputType;
+        public ushort lowerOutRange;
+        public ushort upperOutRange;
+        public short analogLower;
+        public short analogUpper;
+        public ushort alarmEnable;
+        public short switchLower;
+        public short switchUpper;
+        public short levelLower;
+        public short levelUpper;
+        public ushort responseRate;
+
+        public void FromRegisters(ushort[] r)
+        {
+            phyQuantity = r[0];
+            outputType = r[1];
+            lowerOutRange = r[2];
+            upperOutRange = r[3];
+            analogLower = (short)r[4];
+            analogUpper = (short)r[5];
+            alarmEnable = r[6];
+            switchLower = (short)r[7];
+            switchUpper = (short)r[8];
+            levelLower = (short)r[9];
+            levelUpper = (short)r[10];
+            responseRate = r[11];
+        }
     }
 }
