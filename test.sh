@@ -11,7 +11,7 @@ for p in src stubs/DeviceSim tests/UI01.Tests; do
 done
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 stubs/device.sh start || exit 1
-xvfb-run -a -s "-screen 0 1280x1024x24" env LD_PRELOAD="$PWD/stubs/ptymodem.so" \
+timeout 1200 xvfb-run -a -s "-screen 0 1280x1024x24" env LD_PRELOAD="$PWD/stubs/ptymodem.so" \
     mono "$runner" tests/UI01.Tests/bin/Release/net48/UI01.Tests.dll -parallel none
 rc=$?
 stubs/device.sh stop

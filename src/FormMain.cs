@@ -36,7 +36,7 @@ namespace UI01
         ushort[] voltage_range_lower = { 0, 0, 1000 };
         ushort[] voltage_range_upper = { 10000, 5000, 5000 };
 
-        bool _plot_init, _plot_empty;
+        bool _plot_init, _plot_empty = true;
         int _plot_channel_num;
         string[] _plot_ch_name;
         int _plot_x;

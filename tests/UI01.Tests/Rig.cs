@@ -21,7 +21,7 @@ namespace UI01.Tests
         {
             Form = new FormMain();
             Form.Show();
-            Answer<FormInterface>(d => { Get<ComboBox>(d, "comboBoxPortName").Text = Port; Click(d, "buttonOK"); });
+            Answer("FormInterface", d => { Get<ComboBox>(d, "comboBoxPortName").Text = Port; Click(d, "buttonOK"); });
             Call("configToolStripMenuItem_Click", null, null);
             ConfigStatus = Get<ToolStripStatusLabel>("toolStripStatusLabelStatus").Text;
             ConfigTitle = Form.Text;
@@ -36,7 +36,12 @@ namespace UI01.Tests
 
         public static T Get<T>(object owner, string name)
         {
-            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+            Type type = owner.GetType();
+            while (type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance) == null)
+            {
+                type = type.BaseType;
+            }
+            return (T)type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
         public T Get<T>(string name)
@@ -79,13 +84,16 @@ namespace UI01.Tests
             tabs.SelectedTab = tabs.TabPages[page];
         }
 
-        /// <summary>Acts on the next dialog of type T once it shows, from a timer of the UI thread.</summary>
-        public static void Answer<T>(Action<T> act) where T : Form
+        /// <summary>
+        /// Acts on the next dialog whose class is named typeName once it shows, from a timer of
+        /// the UI thread: Mono's message box is a MessageBoxForm, its file dialogs a DialogForm.
+        /// </summary>
+        public static void Answer(string typeName, Action<Form> act)
         {
             var timer = new System.Windows.Forms.Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
-                T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == typeName);
                 if (dialog != null)
                 {
                     timer.Stop();
@@ -95,10 +103,26 @@ namespace UI01.Tests
             timer.Start();
         }
 
+        public static void PressButton(Form dialog, string text)
+        {
+            dialog.Controls.OfType<Button>().First(b => b.Text == text).PerformClick();
+        }
+
         /// <summary>Types a reference value into the next calibration dialog and presses OK.</summary>
         public static void TypeReference(string text)
         {
-            Answer<FormCalInput>(d => { Get<TextBox>(d, "textBoxValue").Text = text; Click(d, "buttonOK"); });
+            Answer("FormCalInput", d => { Get<TextBox>(d, "textBoxValue").Text = text; Click(d, "buttonOK"); });
+        }
+
+        /// <summary>Gives the next file dialog a file name and accepts it.</summary>
+        public static void ChooseFile(string path)
+        {
+            Answer("DialogForm", d =>
+            {
+                object fileDialog = Get<object>(d, "owner");
+                Get<ComboBox>(fileDialog, "fileNameComboBox").Text = path;
+                Get<Button>(fileDialog, "openSaveButton").PerformClick();
+            });
         }
 
         public static void Pump(int ms)
