@@ -1,4 +1,8 @@
 using System.Diagnostics;
+using System.IO;
+using System.IO.Ports;
+using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -42,8 +46,12 @@ namespace UI01.Tests
             rig.Call("openToolStripMenuItem_Click", null, null);
             try
             {
+                Ctrl_Profile.ctrl.portName = "/tmp/ui01-none";
+                rig.Call("openToolStripMenuItem_Click", null, null);
                 Assert.False(Ctrl_Profile.ctrl.portOpen);
                 Assert.Equal("&Open", rig.Get<ToolStripMenuItem>("openToolStripMenuItem").Text);
+                Assert.False(rig.Get<Button>("buttonOutputRead1").Enabled);
+                Assert.False(rig.Get<Button>("buttonOutputApply2").Enabled);
                 rig.Call("buttonOutputApply2_Click", null, null);
                 Assert.Equal("Write Output 2 Config Error", rig.Status);
                 rig.Tab("tabPageCalib");
@@ -55,6 +63,7 @@ namespace UI01.Tests
             }
             finally
             {
+                Ctrl_Profile.ctrl.portName = Rig.Port;
                 rig.Call("openToolStripMenuItem_Click", null, null);
             }
             Assert.True(Ctrl_Profile.ctrl.portOpen);
@@ -80,6 +89,51 @@ namespace UI01.Tests
             ushort v = 0;
             Assert.False(Modbus_Poll.modbus.ReadSingleUInt16(9, 48, ref v));
             Assert.False(new Modbus_Poll().ReadSingleUInt16(1, 48, ref v));
+        }
+
+        [Fact]
+        public void ReplyFromAnotherStationFailsOnlyWhileStationsAreChecked()
+        {
+            Process socat = Process.Start("socat", "pty,raw,echo=0,link=/tmp/ui01-bus0 pty,raw,echo=0,link=/tmp/ui01-bus1");
+            Modbus_Poll master = new Modbus_Poll();
+            try
+            {
+                for (int i = 0; i < 50 && !(File.Exists("/tmp/ui01-bus0") && File.Exists("/tmp/ui01-bus1")); i++)
+                {
+                    Thread.Sleep(100);
+                }
+                using (SerialPort station2 = new SerialPort("/tmp/ui01-bus1", 9600) { ReadTimeout = 3000 })
+                {
+                    station2.Open();
+                    Assert.True(master.Open("/tmp/ui01-bus0", 9600, 8, Parity.None, StopBits.One, 1000, 1000, 1, false));
+                    ushort v = 0;
+                    foreach (bool check in new[] { true, false })
+                    {
+                        master.CheckStationID = check;
+                        Thread answer = new Thread(() =>
+                        {
+                            byte[] request = new byte[8];
+                            for (int n = 0; n < 8; n += station2.Read(request, n, 8 - n))
+                            {
+                            }
+                            byte[] reply = { 2, 3, 2, 0, 7, 0, 0 };
+                            ushort crc = (ushort)typeof(Modbus_Poll).GetMethod("Crc16", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { reply, 5 });
+                            reply[5] = (byte)crc;
+                            reply[6] = (byte)(crc >> 8);
+                            station2.Write(reply, 0, 7);
+                        });
+                        answer.Start();
+                        Assert.Equal(!check, master.ReadSingleUInt16(1, 48, ref v));
+                        answer.Join();
+                    }
+                    Assert.Equal(7, v);
+                }
+            }
+            finally
+            {
+                master.Close();
+                socat.Kill();
+            }
         }
 
         [Fact]

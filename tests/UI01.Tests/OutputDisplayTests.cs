@@ -66,6 +66,26 @@ namespace UI01.Tests
         }
 
         [Fact]
+        public void UnknownQuantityLeavesTheChoiceBlank()
+        {
+            rig.Tab("tabPageOutput");
+            Rig.SetRegs(384, 99);
+            try
+            {
+                rig.Click("buttonOutputRead1");
+                Assert.Equal("Read Output 1 Config", rig.Status);
+                Assert.Equal(-1, rig.Get<ComboBox>("comboBoxQuantity1").SelectedIndex);
+                Assert.Equal(-1, Ctrl_Profile.ctrl.quantity_sel_to_mb_idx(Ctrl_Profile.ctrl.physical_quantitys.Length));
+            }
+            finally
+            {
+                Rig.SetRegs(384, 0);
+                rig.Click("buttonOutputRead1");
+            }
+            Assert.Equal("RH", rig.Text("comboBoxQuantity1"));
+        }
+
+        [Fact]
         public void DisplayShowsBothOutputsAndPlotsEverySecond()
         {
             rig.Tab("tabPageDisplay");
