@@ -94,6 +94,8 @@ namespace UI01.Tests
         [Fact]
         public void ReplyFromAnotherStationFailsOnlyWhileStationsAreChecked()
         {
+            File.Delete("/tmp/ui01-bus0");
+            File.Delete("/tmp/ui01-bus1");
             Process socat = Process.Start("socat", "pty,raw,echo=0,link=/tmp/ui01-bus0 pty,raw,echo=0,link=/tmp/ui01-bus1");
             Modbus_Poll master = new Modbus_Poll();
             try
