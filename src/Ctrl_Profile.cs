@@ -146,13 +146,7 @@ namespace UI01
         /// <summary>T upper, T lower, DP upper, DP lower; alternate mode only.</summary>
         public bool ths_meas_range(ref short[] range)
         {
-            short[] buf = new short[4];
-            if (!Modbus_Poll.modbus.ReadInt16(unitTargetStationID, 704, 4, ref buf))
-            {
-                return false;
-            }
-            range = buf;
-            return true;
+            return Modbus_Poll.modbus.ReadInt16(unitTargetStationID, 704, 4, ref range);
         }
 
         /// <summary>
@@ -161,15 +155,9 @@ namespace UI01
         /// </summary>
         public bool ths_serial_status(ref ushort mask)
         {
-            ushort v = 0;
-            if (!Modbus_Poll.modbus.ReadSingleUInt16(unitTargetStationID, 708, ref v))
-            {
-                factorySupportAoutSpan = false;
-                return false;
-            }
-            mask = v;
-            factorySupportAoutSpan = (v & 0x0008) == 0;
-            return true;
+            bool ok = Modbus_Poll.modbus.ReadSingleUInt16(unitTargetStationID, 708, ref mask);
+            factorySupportAoutSpan = ok && (mask & 0x0008) == 0;
+            return ok;
         }
 
         public bool ths_serial_no(ref string sn)

@@ -37,7 +37,6 @@ namespace UI01
             p.unitEnableOutput2 = checkBoxOutput2.Checked;
             p.port485 = checkBoxRS485.Checked;
 
-            Modbus_Poll.modbus.Close();
             if (Modbus_Poll.modbus.Open(p.portName, p.portRate, 8, p.portParity, p.portStopBits,
                                         p.portReadTimeout, p.portWriteTimeout, p.portMaxTrial, p.port485))
             {

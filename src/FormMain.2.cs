@@ -954,22 +954,20 @@ namespace UI01
 		}
 
 		// ---------------------- Info -------------------------
-		// The captions of the Info page, in the order of InfoLabels.
-		static readonly string[] InfoCaptions = {
-			"Model", "Firmware", "Checksum", "Serial No.", "Calibration Date", "Sensor Type", "Version (Asm, Hw)",
-			"Dew Point", "RS-485", "T Range", "Td Range",
-			"OUT1 Voltage (V)", "OUT1 Current (mA)", "OUT2 Voltage (V)", "OUT2 Current (mA)",
-			"RH Upper Period", "RH Lower Period", "RH Upper Tadc", "RH Lower Tadc", "RH Upper (%RH)", "RH Lower (%RH)",
-			"T Upper Tadc", "T Lower Tadc", "T Upper (°C)", "T Lower (°C)", "OUT1 Span", "OUT2 Span" };
+		// The captions of the Info page, one a line of its caption labels, in the order of InfoLabels.
+		string[] InfoCaptions()
+		{
+			return (label6.Text + "\n" + label7.Text + "\n" + label110.Text + "\n" + label111.Text).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+		}
 
 		Label[] InfoLabels()
 		{
 			return new Label[] {
 				labelInfo_ModelName, labelInfo_FwVer, labelInfo_FwChkSum, labelInfo_SerialNo, labelInfo_RHCalDate, labelInfo_SensorType, labelVersionHwAsm,
 				labelInfo_DP, labelInfo_485, labelInfo_TM_Range, labelInfo_DP_Range,
-				labelInfo_DAC1_Volt, labelInfo_DAC1_Curr, labelInfo_DAC2_Volt, labelInfo_DAC2_Curr,
 				labelInfo_H_H_Period, labelInfo_H_L_Period, labelInfo_H_H_Tadc, labelInfo_H_L_Tadc, labelInfo_H_H_Humidity, labelInfo_H_L_Humidity,
-				labelInfo_T_H_Tadc, labelInfo_T_L_Tadc, labelInfo_T_H_Temperature, labelInfo_T_L_Temperature, labelInfo_OUT1_Range, labelInfo_OUT2_Range };
+				labelInfo_T_H_Tadc, labelInfo_T_L_Tadc, labelInfo_T_H_Temperature, labelInfo_T_L_Temperature,
+				labelInfo_DAC1_Volt, labelInfo_DAC1_Curr, labelInfo_DAC2_Volt, labelInfo_DAC2_Curr, labelInfo_OUT1_Range, labelInfo_OUT2_Range };
 		}
 
 		void buttonInfo_Write_Click(object sender, EventArgs e)
@@ -980,9 +978,10 @@ namespace UI01
 				return;
 			}
 			Label[] labels = InfoLabels();
+			string[] captions = InfoCaptions();
 			string[] lines = new string[labels.Length];
 			for (int i = 0; i < labels.Length; i++) {
-				lines[i] = InfoCaptions[i] + ": " + labels[i].Text;
+				lines[i] = captions[i] + ": " + labels[i].Text;
 			}
 			try {
 				File.WriteAllLines(dlg.FileName, lines);
@@ -1001,10 +1000,11 @@ namespace UI01
 				return;
 			}
 			Label[] labels = InfoLabels();
+			string[] captions = InfoCaptions();
 			try {
 				foreach (string line in File.ReadAllLines(dlg.FileName)) {
 					int p = line.IndexOf(": ");
-					int i = p < 0 ? -1 : Array.IndexOf(InfoCaptions, line.Substring(0, p));
+					int i = p < 0 ? -1 : Array.IndexOf(captions, line.Substring(0, p));
 					if (i >= 0) {
 						labels[i].Text = line.Substring(p + 2);
 					}

@@ -257,7 +257,7 @@ namespace UI01
 			// Factory
 			this.buttonMNF_SW = new StateButton {
 				Location = new Point(20, 16), Size = new Size(180, 30),
-				StateText = new string[] { "Normal Mode", "Manufacturing Mode" }, Text = "Normal Mode" };
+				StateText = new string[] { "Normal Mode", "Manufacturing Mode" } };
 			this.buttonMNF_SW.Click += buttonMNF_SW_Click;
 			this.label8 = new Label { AutoSize = true, Location = new Point(20, 66), Text = "Analog output calibration" };
 			this.buttonAnalogOutputCalibPoint = new Button { Location = new Point(20, 86), Size = new Size(100, 30), Text = "2 Points" };
@@ -283,7 +283,7 @@ namespace UI01
 			this.buttonFatCalTemp_2.Click += buttonFatCalTemp_2_Click;
 			this.buttonFatCalTemp_Board_Offset = new StateButton {
 				Location = new Point(260, 196), Size = new Size(110, 30),
-				StateText = new string[] { "Clear Offset", "Board Offset" }, StateIndex = 1, Text = "Board Offset" };
+				StateText = new string[] { "Clear Offset", "Board Offset" }, StateIndex = 1 };
 			this.buttonFatCalTemp_Board_Offset.Click += buttonFatCalTemp_Board_Offset_Click;
 			this.buttonFatCalRH_1 = new Button { Location = new Point(20, 234), Size = new Size(110, 30), Text = "RH Upper" };
 			this.buttonFatCalRH_1.Click += buttonFatCalRH_1_Click;
@@ -322,7 +322,7 @@ namespace UI01
 			this.textBox_ENG1_adjRH = new TextBox { Location = new Point(170, 188) };
 			this.buttonENG1_adjRH_Enable = new StateButton {
 				Location = new Point(280, 186), Size = new Size(130, 26),
-				StateText = new string[] { "Assoc. RH Off", "Assoc. RH On" }, Text = "Assoc. RH Off" };
+				StateText = new string[] { "Assoc. RH Off", "Assoc. RH On" } };
 			this.buttonENG1_adjRH_Enable.Click += buttonENG1_adjRH_Enable_Click;
 			this.tabPageENG_1.Controls.AddRange(new Control[] {
 				this.label11, this.textBox_ENG1_Td_max, this.textBox_ENG1_Td_min, this.textBox_ENG1_TempCoeffi_Tb,
@@ -331,15 +331,15 @@ namespace UI01
 			// ENG 2
 			this.buttonBroadcast_SW = new StateButton {
 				Location = new Point(20, 20), Size = new Size(180, 30),
-				StateText = new string[] { "Broadcast Test", "Broadcast Test ON" }, Text = "Broadcast Test" };
+				StateText = new string[] { "Broadcast Test", "Broadcast Test ON" } };
 			this.buttonBroadcast_SW.Click += buttonBroadcast_SW_Click;
 			this.buttonLinearBroadcast = new StateButton {
 				Location = new Point(20, 60), Size = new Size(180, 30),
-				StateText = new string[] { "Linear Broadcast", "Linear Broadcast ON" }, Text = "Linear Broadcast" };
+				StateText = new string[] { "Linear Broadcast", "Linear Broadcast ON" } };
 			this.buttonLinearBroadcast.Click += buttonLinearBroadcast_Click;
 			this.buttonModbusEchoTest = new StateButton {
 				Location = new Point(20, 100), Size = new Size(180, 30),
-				StateText = new string[] { "Echo Test", "Echo Test ON" }, Text = "Echo Test" };
+				StateText = new string[] { "Echo Test", "Echo Test ON" } };
 			this.buttonModbusEchoTest.Click += buttonModbusEchoTest_Click;
 			this.tabPageENG_2.Controls.AddRange(new Control[] {
 				this.buttonBroadcast_SW, this.buttonLinearBroadcast, this.buttonModbusEchoTest });

@@ -1087,8 +1087,8 @@ namespace UI01
     }
 
     /// <summary>
-    /// One output's configuration block, registers 384–395 (output 1) or 400–411 (output 2) in
-    /// register order.
+    /// The fields that the program reads of one output's configuration block, registers 384–395
+    /// (output 1) or 400–411 (output 2).
     /// </summary>
     public class OutputConfig
     {
@@ -1096,14 +1096,7 @@ namespace UI01
         public ushort outputType;
         public ushort lowerOutRange;
         public ushort upperOutRange;
-        public short analogLower;
-        public short analogUpper;
         public ushort alarmEnable;
-        public short switchLower;
-        public short switchUpper;
-        public short levelLower;
-        public short levelUpper;
-        public ushort responseRate;
 
         public void FromRegisters(ushort[] r)
         {
@@ -1111,14 +1104,7 @@ namespace UI01
             outputType = r[1];
             lowerOutRange = r[2];
             upperOutRange = r[3];
-            analogLower = (short)r[4];
-            analogUpper = (short)r[5];
             alarmEnable = r[6];
-            switchLower = (short)r[7];
-            switchUpper = (short)r[8];
-            levelLower = (short)r[9];
-            levelUpper = (short)r[10];
-            responseRate = r[11];
         }
     }
 }

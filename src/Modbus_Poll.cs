@@ -106,7 +106,7 @@ namespace UI01
 
         // Diagnostics, function 08 sub-function 0: the reply must equal the request.
         public bool Echo(byte station, ushort data)
-            => Transact(station, 8, 8, out byte[] reply, 0, data) && (reply == null || reply[0] == station);
+            => Transact(station, 8, 8, out _, 0, data);
 
         private bool Read<T>(byte station, ushort addr, int count, int width, ref T[] buf, Func<byte[], int, T> conv)
         {
