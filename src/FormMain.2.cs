@@ -381,6 +381,7 @@ namespace UI01
 			} else {
 				Ctrl_Profile.ctrl.ctrlStatus = "Write Setting Error";
 			}
+			string writeStatus = Ctrl_Profile.ctrl.ctrlStatus;
 
 			// check current device status
 			ushort is_factory_mode = 0;
@@ -448,7 +449,7 @@ namespace UI01
 						timerDisplay_Enable();
 					}
 				}
-				Ctrl_Profile.ctrl.ctrlStatus = "Write Setting";
+				Ctrl_Profile.ctrl.ctrlStatus = writeStatus;
 			} else {
 				Ctrl_Profile.ctrl.ctrlStatus = "Write Setting Error";
 			}
@@ -558,7 +559,7 @@ namespace UI01
 		{
 			if (Ctrl_Profile.ctrl.portOpen) {
 				// The enable flag flips before the device call. If entering DAC mode fails, the
-				// flag stays true, so the next click runs the exit path.
+				// flag flips back, so the next click tries to enter again.
 				Ctrl_Profile.ctrl.factoryCalibDacEnabled = !Ctrl_Profile.ctrl.factoryCalibDacEnabled;
 				if (Ctrl_Profile.ctrl.factoryCalibDacEnabled) {
 					if (Ctrl_Profile.ctrl.ths_factory_dac(1)) {
@@ -573,6 +574,7 @@ namespace UI01
 						Ctrl_Profile.ctrl.ths_dac_calib_reset_points(Ctrl_Profile.ctrl.factoryCalibDacPointCount);
 					} else {
 						Ctrl_Profile.ctrl.ctrlStatus = "Enter DAC Mode Error";
+						Ctrl_Profile.ctrl.factoryCalibDacEnabled = false;
 						System.Media.SystemSounds.Beep.Play();
 					}
 				} else {
@@ -783,9 +785,9 @@ namespace UI01
 						// The station ID comes from the last two ASCII digits before the first NUL
 						// byte in the 16-byte name. For example, a name ending in "...07" gives
 						// (0x30-0x30)*10 + (0x37-0x30) = 7. Only digit characters give a
-						// meaningful value. With p at 0 or 1 the index goes negative and throws,
-						// and if there is no NUL byte p ends at 16.
-						deviceID = (ushort)((nameByte[p - 2] - 0x30) * 10 + (nameByte[p - 1] - 0x30));
+						// meaningful value. A name shorter than two characters keeps the present
+						// target ID, and if there is no NUL byte p ends at 16.
+						deviceID = p < 2 ? Ctrl_Profile.ctrl.unitTargetStationID : (ushort)((nameByte[p - 2] - 0x30) * 10 + (nameByte[p - 1] - 0x30));
 						if (deviceID == 0) {
 							deviceID = AC2_STAT_AVG_COUNT;
 						}

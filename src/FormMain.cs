@@ -623,10 +623,10 @@ namespace UI01
                     bufx2[1] = 0.5f;
                     float[] bufx = bufx2;
                     Modbus_Poll.modbus.ReadFloat(Ctrl_Profile.ctrl.unitTargetStationID, 40984, 2, ref bufx);
-                    // If a coefficient does not survive a round trip through text, both
-                    // coefficients are set to 0 and written back to the device.
-                    if (!float.TryParse(bufx[0].ToString(), out _) ||
-                        !float.TryParse(bufx[1].ToString(), out _))
+                    // If a coefficient is not a finite number, both coefficients are set to 0
+                    // and written back to the device.
+                    if (float.IsNaN(bufx[0]) || float.IsInfinity(bufx[0]) ||
+                        float.IsNaN(bufx[1]) || float.IsInfinity(bufx[1]))
                     {
                         bufx[0] = 0;
                         bufx[1] = 0;
@@ -645,8 +645,8 @@ namespace UI01
                     //关联相对湿度
                     float uval = 0f;
                     Modbus_Poll.modbus.ReadSingleFloat(Ctrl_Profile.ctrl.unitTargetStationID, 40992, ref uval);
-                    // The same text round-trip check applies here. On failure, 0 is written back.
-                    if (!float.TryParse(uval.ToString(), out _))
+                    // The same finite-number check applies here. On failure, 0 is written back.
+                    if (float.IsNaN(uval) || float.IsInfinity(uval))
                     {
                         uval = 0.0f;
                         Modbus_Poll.modbus.WriteSingleFloat(Ctrl_Profile.ctrl.unitTargetStationID, 40992, uval);

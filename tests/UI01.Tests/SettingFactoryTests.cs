@@ -77,6 +77,22 @@ namespace UI01.Tests
             Assert.Equal("Set Manufacturing Done OK", rig.Status);
             Assert.Equal(1, Ctrl_Profile.ctrl.unitTargetStationID);
             Assert.False(mnf.ActiveState);
+
+            ushort[] name = Rig.Regs(32, 8);
+            try
+            {
+                Rig.SetRegs(32, 'A');
+                rig.Click("buttonMNF_SW");
+                Assert.Equal("Set Manufacturing Mode OK", rig.Status);
+                Assert.Equal(1, Ctrl_Profile.ctrl.unitTargetStationID);
+                rig.Click("buttonMNF_SW");
+                Assert.Equal("Set Manufacturing Done OK", rig.Status);
+            }
+            finally
+            {
+                mnf.SetStateIdle();
+                Rig.SetRegs(32, name);
+            }
         }
 
         [Fact]
