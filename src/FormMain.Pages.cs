@@ -89,8 +89,8 @@ namespace UI01
 			int idx = comboBoxQuantity1.SelectedIndex;
 			if (idx != -1)
 			{
-				numericUpDownAnalogUpper1.Value = (decimal)output_range_auto_conversion(idx);
-				numericUpDownAnalogLower1.Value = (decimal)Ctrl_Profile.ctrl.quantity_lower[idx];
+				numericUpDownAnalogUpper1.Value = output_range_auto_conversion(idx);
+				numericUpDownAnalogLower1.Value = Ctrl_Profile.ctrl.quantity_lower[idx];
 			}
 		}
 
@@ -104,8 +104,8 @@ namespace UI01
 			int idx = comboBoxQuantity2.SelectedIndex;
 			if (idx != -1)
 			{
-				numericUpDownAnalogUpper2.Value = (decimal)output_range_auto_conversion(idx);
-				numericUpDownAnalogLower2.Value = (decimal)Ctrl_Profile.ctrl.quantity_lower[idx];
+				numericUpDownAnalogUpper2.Value = output_range_auto_conversion(idx);
+				numericUpDownAnalogLower2.Value = Ctrl_Profile.ctrl.quantity_lower[idx];
 			}
 		}
 
@@ -225,7 +225,7 @@ namespace UI01
 			NumericUpDown[] num = output_values(ch);
 			for (int i = 0; i < num.Length; i++) {
 				int v = cfg.phyQuantity > 8 ? (int)buf[OutputValueReg[i]] : (short)buf[OutputValueReg[i]];
-				num[i].Value = Math.Max(num[i].Minimum, Math.Min(num[i].Maximum, (decimal)v));
+				num[i].Value = Math.Max(num[i].Minimum, Math.Min(num[i].Maximum, v));
 			}
 			return true;
 		}
@@ -330,10 +330,8 @@ namespace UI01
  				numericUpDownPassword.Value = pwd;
 
 				// Brightness is the low nibble, clamped to 0–9 and shown as 1–10. For example, a
-				// nibble of 0xC is clamped to 9 and shown as 10. The second mask does nothing more
-				// than the first.
+				// nibble of 0xC is clamped to 9 and shown as 10.
 				ushort b = (ushort)(MenuDataWord[1] & 0x000f);
-				b = (ushort)(b & 0x0f);
 				if (b > 9) {
 					b = 9;
 				}
@@ -348,19 +346,12 @@ namespace UI01
 
 		void buttonSettingApply_Click(object sender, EventArgs e)
 		{
-			ushort deviceModbusID = 1;
-			ushort baudrate = 0;
-			ushort frametype = 0;
-			float air_pressure = 1013.25f;
-			short dpint = 1440;
-			short dpint_l = 720;
-
-			air_pressure = (float)numericUpDownAirPressure.Value;
-			deviceModbusID = (ushort)numericUpDownDeviceID.Value;
-			baudrate = (ushort)comboBoxDeviceBaudRate.SelectedIndex;
-			frametype = (ushort)comboBoxDeviceFrameType.SelectedIndex;
-			dpint = (short)numericUpDownDeviceDPInt.Value;
-			dpint_l = (short)numericUpDownDeviceDPInt_Low.Value;
+			float air_pressure = (float)numericUpDownAirPressure.Value;
+			ushort deviceModbusID = (ushort)numericUpDownDeviceID.Value;
+			ushort baudrate = (ushort)comboBoxDeviceBaudRate.SelectedIndex;
+			ushort frametype = (ushort)comboBoxDeviceFrameType.SelectedIndex;
+			short dpint = (short)numericUpDownDeviceDPInt.Value;
+			short dpint_l = (short)numericUpDownDeviceDPInt_Low.Value;
 
 			short[] disp = new short[4];
 			disp[0] = Ctrl_Profile.ctrl.quantity_sel_to_mb_idx_LCD(comboBoxSetDisp_S1.SelectedIndex);

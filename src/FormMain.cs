@@ -119,7 +119,7 @@ namespace UI01
                 {
                     labelQuantity1.Text = Ctrl_Profile.ctrl.physical_quantitys[Ctrl_Profile.ctrl.quantity_mb_idx_to_sel(OutputCfg[0].phyQuantity)]
                         + "  " + Ctrl_Profile.ctrl.physical_quantitys_unit[Ctrl_Profile.ctrl.quantity_mb_idx_to_sel(OutputCfg[0].phyQuantity)];
-                    if (Ctrl_Profile.ctrl.physical_decimal_digit_two_book[(int)OutputCfg[0].phyQuantity])
+                    if (Ctrl_Profile.ctrl.physical_decimal_digit_two_book[OutputCfg[0].phyQuantity])
                     {
                         OutputDisplayFormat[0] = "F2";
                     }
@@ -137,7 +137,7 @@ namespace UI01
                 {
                     labelQuantity2.Text = Ctrl_Profile.ctrl.physical_quantitys[Ctrl_Profile.ctrl.quantity_mb_idx_to_sel(OutputCfg[1].phyQuantity)]
                         + "  " + Ctrl_Profile.ctrl.physical_quantitys_unit[Ctrl_Profile.ctrl.quantity_mb_idx_to_sel(OutputCfg[1].phyQuantity)];
-                    if (Ctrl_Profile.ctrl.physical_decimal_digit_two_book[(int)OutputCfg[1].phyQuantity])
+                    if (Ctrl_Profile.ctrl.physical_decimal_digit_two_book[OutputCfg[1].phyQuantity])
                     {
                         OutputDisplayFormat[1] = "F2";
                     }
@@ -163,8 +163,7 @@ namespace UI01
                 try
                 {
                     bool bPlotReset = false;
-                    float[] buf2 = new float[2];
-                    float[] buf = buf2;
+                    float[] buf = new float[2];
                     // Reads two consecutive floats starting at register 0. Slot 0 feeds channel 1
                     // and slot 1 feeds channel 2, whether or not each channel is enabled.
                     if (Modbus_Poll.modbus.ReadFloat(Ctrl_Profile.ctrl.unitTargetStationID, 0, 2, ref buf))
@@ -610,18 +609,16 @@ namespace UI01
                     //读取计算参数
                     Ctrl_Profile.ctrl.ths_factory_unlock();
                     //Td修正
-                    short[] buf2 = new short[2];
-                    short[] buf = buf2;
+                    short[] buf = new short[2];
                     Modbus_Poll.modbus.ReadInt16(Ctrl_Profile.ctrl.unitTargetStationID, 1626, 2, ref buf);
                     // Two signed registers are read: element 0 is shown as the Td max and element
                     // 1 as the Td min.
                     textBox_ENG1_Td_max.Text = buf[0].ToString();
                     textBox_ENG1_Td_min.Text = buf[1].ToString();
                     //自适应温度匹配参数修正
-                    float[] bufx2 = new float[2];    
-                    bufx2[0] = 0.5f;
-                    bufx2[1] = 0.5f;
-                    float[] bufx = bufx2;
+                    float[] bufx = new float[2];
+                    bufx[0] = 0.5f;
+                    bufx[1] = 0.5f;
                     Modbus_Poll.modbus.ReadFloat(Ctrl_Profile.ctrl.unitTargetStationID, 40984, 2, ref bufx);
                     // If a coefficient is not a finite number, both coefficients are set to 0
                     // and written back to the device.
@@ -635,8 +632,7 @@ namespace UI01
                     textBox_ENG1_TempCoeffi_Tb.Text = bufx[0].ToString();
                     textBox_ENG1_TempCoeffi_Ts.Text = bufx[1].ToString();
                     //工程校准参数
-                    ushort[] bufu2 = new ushort[2];
-                    ushort[] bufu = bufu2;
+                    ushort[] bufu = new ushort[2];
                     Modbus_Poll.modbus.ReadUInt16(Ctrl_Profile.ctrl.unitTargetStationID, 568, 2, ref bufu);
                     // The zero point is scaled by 1/1000 and the ratio by 1/10000. For example,
                     // 1234 is shown as 1.234 and 12345 as 1.2345.
@@ -658,7 +654,7 @@ namespace UI01
                     // state of the adjust-RH button. If the read fails, the button is shown off.
                     if (Modbus_Poll.modbus.ReadSingleUInt16(Ctrl_Profile.ctrl.unitTargetStationID, 512,ref eng1_checkflag_status))
                     {
-                        eng1_checkflag = ((eng1_checkflag_status & 0x0002) != 0)? true:false;
+                        eng1_checkflag = (eng1_checkflag_status & 0x0002) != 0;
                     }
                     buttonENG1_adjRH_Enable.ActiveState = eng1_checkflag;
                 }
