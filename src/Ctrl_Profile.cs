@@ -31,8 +31,8 @@ namespace UI01
         public bool unitOutput1Curr = false;
         public bool unitOutput2Curr = false;
 
-        public bool GeneralFlag = false;
-        public object objectTemp = null;
+        public bool interfaceCancelled = false;
+        public object portMenuItem = null;
         public string ctrlStatus = "";
 
         public short[] factoryMeasRange = new short[4];

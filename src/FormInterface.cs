@@ -43,7 +43,7 @@ namespace UI01
                 Modbus_Poll.modbus.CheckStationID = p.port485;
             }
             p.portOpen = Modbus_Poll.modbus.IsOpen();
-            if (p.objectTemp is ToolStripMenuItem item)
+            if (p.portMenuItem is ToolStripMenuItem item)
             {
                 item.Text = p.portOpen ? "Cl&ose" : "&Open";
             }
@@ -54,7 +54,7 @@ namespace UI01
         {
             if (DialogResult != DialogResult.OK)
             {
-                Ctrl_Profile.ctrl.GeneralFlag = true;
+                Ctrl_Profile.ctrl.interfaceCancelled = true;
             }
             base.OnFormClosing(e);
         }

@@ -375,13 +375,13 @@ namespace UI01
 			string writeStatus = Ctrl_Profile.ctrl.ctrlStatus;
 
 			// check current device status
-			ushort is_factory_mode = 0;
+			ushort normal_mode = 0;
 			// Register 276 reading 0 means manufacturing mode, as factory_update_mnf_label shows.
 			// In that mode the device keeps its current station ID, so the user is asked to
 			// confirm an ID change that will not take effect. If the read fails, the prompt is
 			// skipped.
-			if (Modbus_Poll.modbus.ReadSingleUInt16(Ctrl_Profile.ctrl.unitTargetStationID, 276, ref is_factory_mode) &&
-			    is_factory_mode == 0 &&
+			if (Modbus_Poll.modbus.ReadSingleUInt16(Ctrl_Profile.ctrl.unitTargetStationID, 276, ref normal_mode) &&
+			    normal_mode == 0 &&
 			    Ctrl_Profile.ctrl.unitTargetStationID != deviceModbusID) {
 				string str = "When Device Under Factory Mode, Station ID will be Override (Kept " + Ctrl_Profile.ctrl.unitTargetStationID + "), Continue ?";
 				DialogResult confirmed = MessageBox.Show(str, "Confirmation", MessageBoxButtons.YesNo);
@@ -424,7 +424,7 @@ namespace UI01
 						// The target station ID changes only outside manufacturing mode. In
 						// manufacturing mode the device keeps its ID, so the old target is still
 						// valid.
-						if (is_factory_mode != 0) {
+						if (normal_mode != 0) {
 							Ctrl_Profile.ctrl.unitTargetStationID = (byte)deviceModbusID;
 						}
 						Ctrl_Profile.ctrl.unitTargetStationID_Last = Ctrl_Profile.ctrl.unitTargetStationID;
@@ -434,7 +434,7 @@ namespace UI01
 						Ctrl_Profile.ctrl.portStopBits = stopbits[comboBoxDeviceFrameType.SelectedIndex];
 						System.Threading.Thread.Sleep(AC2_STAT_AVG_COUNT);
 						openToolStripMenuItem_Click(null, null);
-					} else if (Ctrl_Profile.ctrl.unitTargetStationID != deviceModbusID && is_factory_mode != 0) {
+					} else if (Ctrl_Profile.ctrl.unitTargetStationID != deviceModbusID && normal_mode != 0) {
 						timerDisplay.Stop();
 						Ctrl_Profile.ctrl.unitTargetStationID_Last = Ctrl_Profile.ctrl.unitTargetStationID = (byte)deviceModbusID;
 						timerDisplay_Enable();
@@ -942,7 +942,7 @@ namespace UI01
 				list.Items.Add((i + 1) + ": " + book[2 * i] + " -> " + book[2 * i + 1]);
 			}
 			if (rh) {
-				InterbBookRH_DataCount = count;
+				InterpBookRH_DataCount = count;
 			}
 		}
 

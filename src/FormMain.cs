@@ -20,7 +20,7 @@ namespace UI01
         int[] CalibIdx2Type = { 0, 1, 0, 1 };
         float _calib_Tsensor;
         ushort eng1_checkflag_status;
-        int InterbBookRH_DataCount;
+        int InterpBookRH_DataCount;
         bool bModbusEchoTest_Enable;
         ushort broadcastCounter;
         ushort echoData;
@@ -710,7 +710,7 @@ namespace UI01
                             "Modbus Error", MessageBoxButtons.OK, MessageBoxIcon.Question);
                     }
                     //刷新数据
-                    if (InterbBookRH_DataCount ==0)
+                    if (InterpBookRH_DataCount ==0)
                     {
                         ModbusToUI(true);
                     }
@@ -817,13 +817,13 @@ namespace UI01
                 ModbusEchoTest(false);
             }
 
-            Ctrl_Profile.ctrl.objectTemp = openToolStripMenuItem;
+            Ctrl_Profile.ctrl.portMenuItem = openToolStripMenuItem;
             FormInterface InterForm = new FormInterface();
-            Ctrl_Profile.ctrl.GeneralFlag = false;
+            Ctrl_Profile.ctrl.interfaceCancelled = false;
             InterForm.ShowDialog(this);
-            // The dialog sets GeneralFlag to true to mean nothing should be reapplied, so the
-            // combo boxes, buttons and title are left as they were.
-            if (Ctrl_Profile.ctrl.GeneralFlag == true)
+            // When the dialog is cancelled nothing is reapplied, so the combo boxes, buttons and
+            // title are left as they were.
+            if (Ctrl_Profile.ctrl.interfaceCancelled == true)
             {
                 return;
             }

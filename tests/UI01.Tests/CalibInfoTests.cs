@@ -30,7 +30,7 @@ namespace UI01.Tests
             Assert.Equal(3, rh.Items.Count);
             Assert.Equal("1: 11.1 -> 11.3", rh.Items[0]);
             Assert.Equal(3, rig.Get<ListBox>("listBoxBookTM").Items.Count);
-            Assert.Equal(3, rig.Get<int>("InterbBookRH_DataCount"));
+            Assert.Equal(3, rig.Get<int>("InterpBookRH_DataCount"));
         }
 
         [Fact]

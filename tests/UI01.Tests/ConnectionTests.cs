@@ -34,7 +34,7 @@ namespace UI01.Tests
             Ctrl_Profile.ctrl.ctrlStatus = "before";
             Rig.Answer("FormInterface", d => Rig.Click(d, "buttonCancel"));
             rig.Call("configToolStripMenuItem_Click", null, null);
-            Assert.True(Ctrl_Profile.ctrl.GeneralFlag);
+            Assert.True(Ctrl_Profile.ctrl.interfaceCancelled);
             Assert.True(Modbus_Poll.modbus.IsOpen());
             Assert.Equal("before", Ctrl_Profile.ctrl.ctrlStatus);
             Assert.Equal(title, rig.Form.Text);
