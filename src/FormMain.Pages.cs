@@ -81,7 +81,7 @@ namespace UI01
 			// analog limits are then preset from the quantity table, unless nothing is selected
 			// (-1).
 			if (Ctrl_Profile.ctrl.quantity_sel_to_mb_idx(comboBoxQuantity1.SelectedIndex) == 0) {
-				numericUpDownResponseRate1.Value = AC2_STAT_AVG_COUNT;
+				numericUpDownResponseRate1.Value = 100;
 			} else {
 				numericUpDownResponseRate1.Value = 95;
 			}
@@ -97,7 +97,7 @@ namespace UI01
 		void comboBoxQuantity2_SelectedIndexChanged(object sender, EventArgs e)
 		{
 			if (Ctrl_Profile.ctrl.quantity_sel_to_mb_idx(comboBoxQuantity2.SelectedIndex) == 0) {
-				numericUpDownResponseRate2.Value = AC2_STAT_AVG_COUNT;
+				numericUpDownResponseRate2.Value = 100;
 			} else {
 				numericUpDownResponseRate2.Value = 95;
 			}
@@ -432,7 +432,7 @@ namespace UI01
 						Ctrl_Profile.ctrl.portDataType = datatype;
 						Ctrl_Profile.ctrl.portParity = parity[comboBoxDeviceFrameType.SelectedIndex];
 						Ctrl_Profile.ctrl.portStopBits = stopbits[comboBoxDeviceFrameType.SelectedIndex];
-						System.Threading.Thread.Sleep(AC2_STAT_AVG_COUNT);
+						System.Threading.Thread.Sleep(100);
 						openToolStripMenuItem_Click(null, null);
 					} else if (Ctrl_Profile.ctrl.unitTargetStationID != deviceModbusID && normal_mode != 0) {
 						timerDisplay.Stop();
@@ -453,16 +453,16 @@ namespace UI01
 			textBoxAnalogOutput.Clear();
 			textBoxAnalogOutput.Focus();
 
-			if (selected_id == AC2_STAT_AVG_COUNT) {
+			if (selected_id == CALIB_INDEX_RESET) {
 				buttonCh1Volt.Enabled = true;
 				buttonCh1Curr.Enabled = true;
 				buttonCh2Volt.Enabled = true;
 				buttonCh2Curr.Enabled = true;
 				textBoxAnalogOutput.Enabled = true;
-				ChOutputPointIdx[0] = AC2_STAT_AVG_COUNT;
-				ChOutputPointIdx[1] = AC2_STAT_AVG_COUNT;
-				ChOutputPointIdx[2] = AC2_STAT_AVG_COUNT;
-				ChOutputPointIdx[3] = AC2_STAT_AVG_COUNT;
+				ChOutputPointIdx[0] = CALIB_INDEX_RESET;
+				ChOutputPointIdx[1] = CALIB_INDEX_RESET;
+				ChOutputPointIdx[2] = CALIB_INDEX_RESET;
+				ChOutputPointIdx[3] = CALIB_INDEX_RESET;
 		    } else {
 				buttonCh1Volt.ForeColor = Color.Black;
 				buttonCh1Curr.ForeColor = Color.Black;
@@ -560,7 +560,7 @@ namespace UI01
 						factory_analog_calib_ui_init();
 						// This order is needed. The first call resets the point indexes, and the
 						// second drives the first channel chosen by factory_analog_calib_ui_init.
-						FactoryDacButtonControl(AC2_STAT_AVG_COUNT);       //reset calib index
+						FactoryDacButtonControl(CALIB_INDEX_RESET);       //reset calib index
 						FactoryDacButtonControl(ChOutputChannelIdx);  //init DAC
 						Ctrl_Profile.ctrl.ths_dac_calib_reset_points(Ctrl_Profile.ctrl.factoryCalibDacPointCount);
 					} else {
@@ -780,7 +780,7 @@ namespace UI01
 						// target ID, and if there is no NUL byte p ends at 16.
 						deviceID = p < 2 ? Ctrl_Profile.ctrl.unitTargetStationID : (ushort)((nameByte[p - 2] - 0x30) * 10 + (nameByte[p - 1] - 0x30));
 						if (deviceID == 0) {
-							deviceID = AC2_STAT_AVG_COUNT;
+							deviceID = 100; // "00" is station 100
 						}
 						// The target station ID is switched only after register 276 has been
 						// written. Until then the device still answers on the old ID, so switching
@@ -790,7 +790,7 @@ namespace UI01
 								// Polling is stopped around the ID change so that no timer read
 								// goes out with a half-updated target. unitTargetStationID_Last is
 								// kept equal to the new ID.
-								System.Threading.Thread.Sleep(AC2_STAT_AVG_COUNT);
+								System.Threading.Thread.Sleep(100);
 								timerDisplay.Stop();
 								Ctrl_Profile.ctrl.unitTargetStationID_Last = Ctrl_Profile.ctrl.unitTargetStationID = (byte)deviceID;
 								timerDisplay_Enable();
@@ -808,7 +808,7 @@ namespace UI01
 					if (Modbus_Poll.modbus.ReadSingleUInt16(Ctrl_Profile.ctrl.unitTargetStationID, 48, ref deviceID) &&
 					    Modbus_Poll.modbus.WriteSingleUInt16(Ctrl_Profile.ctrl.unitTargetStationID, 276, 1)) {
 						if (Ctrl_Profile.ctrl.unitTargetStationID != deviceID) {
-							System.Threading.Thread.Sleep(AC2_STAT_AVG_COUNT);
+							System.Threading.Thread.Sleep(100);
 							timerDisplay.Stop();
 							Ctrl_Profile.ctrl.unitTargetStationID_Last = Ctrl_Profile.ctrl.unitTargetStationID = (byte)deviceID;
 							timerDisplay_Enable();

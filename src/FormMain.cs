@@ -9,7 +9,9 @@ namespace UI01
 {
     public partial class FormMain : Form
     {
-        const int AC2_STAT_AVG_COUNT = 100;
+        // FactoryDacButtonControl argument that resets the point indexes; as a point index the
+        // next increment wraps it to 0.
+        const int CALIB_INDEX_RESET = 100;
         const string ModelCode = "UI01";
 
         ushort[] MenuDataWord = new ushort[2];
