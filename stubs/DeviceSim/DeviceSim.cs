@@ -1,6 +1,6 @@
 // Stand-in for the real THS transmitter (which these machines lack), for testing and trying UI01.
 // A Modbus RTU slave on a serial port (argv[0], default /tmp/ui01-tty1) that keeps the register
-// map, commands and measurement model of DESIGN.md section 7. Every reply is read from the
+// map, commands and measurement model that UI01 reads and writes. Every reply is read from the
 // registers, recomputed from the simulated air at 9000-9003 before each request is answered.
 using System;
 using System.Collections.Generic;
