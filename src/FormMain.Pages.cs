@@ -746,8 +746,8 @@ namespace UI01
 		/// <summary>
 		/// Toggles the device between manufacturing mode and normal mode through holding register
 		/// 276. The shown code treats 0 as manufacturing mode, because factory_update_mnf_label
-		/// shows the button active when 276 reads 0. In both directions the factory command
-		/// 0x0301/0x0e5f is sent first, and the register is written only if that command succeeds.
+		/// shows the button active when 276 reads 0. In both directions the registers are unlocked
+		/// first (ths_factory_unlock), and the register is written only if the unlock succeeds.
 		/// </summary>
 		void buttonMNF_SW_Click(object sender, EventArgs e)
 		{
@@ -756,7 +756,7 @@ namespace UI01
 				return;
 			}
 			if (buttonMNF_SW.ActiveState) {
-				if (Ctrl_Profile.ctrl.ths_factory_command(0x0301,0x0e5f)) {
+				if (Ctrl_Profile.ctrl.ths_factory_unlock()) {
 					ushort deviceID = 1;
 					ushort[] nameWord = new ushort[8];
 					if (Modbus_Poll.modbus.ReadUInt16(Ctrl_Profile.ctrl.unitTargetStationID, 32, (ushort)nameWord.Length,ref nameWord)) {
@@ -800,7 +800,7 @@ namespace UI01
 					}
 				}
 			} else {
-				if (Ctrl_Profile.ctrl.ths_factory_command(0x0301,0x0e5f)) {
+				if (Ctrl_Profile.ctrl.ths_factory_unlock()) {
 					ushort deviceID = 1;
 					// When leaving manufacturing mode, the device's own station ID is read from
 					// register 48. It must be read before 276 is set to 1, while the current
