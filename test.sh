@@ -11,6 +11,7 @@ for p in src stubs/DeviceSim tests/UI01.Tests; do
 done
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 # Xvfb picks a free display itself and writes its number once it takes connections.
+rm -f /tmp/ui01-xvfb.num
 Xvfb -displayfd 3 -screen 0 1280x1024x24 -nolisten tcp 3>/tmp/ui01-xvfb.num 2>/tmp/ui01-xvfb.log &
 trap "kill $! 2>/dev/null" EXIT
 for _ in $(seq 100); do [ -s /tmp/ui01-xvfb.num ] && break; sleep 0.1; done
